@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.ComponentModel;
+using System.Windows.Forms.Design;
+
+namespace MMO
+{
+    public class MediaEditor : System.Drawing.Design.UITypeEditor
+    {
+        protected string mediaFolder = null;
+
+        public MediaEditor()
+        {
+            // The default folder is the one holding the open map file.
+            mediaFolder = Path.GetDirectoryName(MainForm.map.MapFilePath);
+        }
+
+        public MediaEditor(string mediaFolder)
+        {
+            this.mediaFolder = mediaFolder;
+        }
+
+        public override System.Drawing.Design.UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            string fileName = context.PropertyDescriptor.GetValue(context.Instance) as string;
+            // Any directory in the stored value is dropped and the name is resolved against
+            // mediaFolder. A null value makes Path.Combine throw.
+            string absolutePath = Path.Combine(mediaFolder, Path.GetFileName(fileName));
+            if (File.Exists(absolutePath))
+            {
+                // Modal only when the file exists, so the grid offers the button just for media
+                // that can be opened.
+                return System.Drawing.Design.UITypeEditorEditStyle.Modal;
+            }
+            return base.GetEditStyle(context);
+        }
+
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+        {
+            string fileName = context.PropertyDescriptor.GetValue(context.Instance) as string;
+            string absolutePath = Path.Combine(mediaFolder, Path.GetFileName(fileName));
+            if (File.Exists(absolutePath))
+            {
+                // Opens the file with the shell's associated application. The property value
+                // itself is returned unchanged.
+                System.Diagnostics.Process.Start(absolutePath);
+            }
+            return fileName;
+        }
+    }
+}
