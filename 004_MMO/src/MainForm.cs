@@ -2903,9 +2903,9 @@ namespace MMO
             get
             {
                 if (coordSystem.IsLatLon())
-                    return GNSS.SystemType.Geodetic;
+                    return GNSS.SystemType.Geographic;
 
-                return GNSS.SystemType.Local;
+                return GNSS.SystemType.Projected;
             }
         }
 
@@ -2916,7 +2916,7 @@ namespace MMO
                 // More than 3 units per meter is taken to mean feet; meters give 1, feet about
                 // 3.28.
                 if (coordSystem.MetersToUnits(1.0) <= 3.0)
-                    return GNSS.LinearUnit.Meter;
+                    return GNSS.LinearUnit.Meters;
 
                 return GNSS.LinearUnit.Feet;
             }
@@ -2926,7 +2926,7 @@ namespace MMO
         {
             get
             {
-                return GNSS.AngularUnit.DMS;
+                return GNSS.AngularUnit.DegreesMinutesSeconds;
             }
         }
 
@@ -2934,7 +2934,7 @@ namespace MMO
         {
             get
             {
-                return GNSS.ConfidenceLevel.Percent39;
+                return GNSS.ConfidenceLevel.Standard;
             }
         }
 
