@@ -21,4 +21,13 @@ namespace MMO
         [DllImport("GDI32.dll")]
         public static extern int GetDeviceCaps(IntPtr hdc, DeviceCap nIndex);
 	}
+
+	/// <summary>
+	/// GetDeviceCaps items: width of the screen in millimetres and in pixels.
+	/// </summary>
+	internal enum DeviceCap
+	{
+		HORZSIZE = 4,
+		HORZRES = 8
+	}
 }

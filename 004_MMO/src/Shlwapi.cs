@@ -49,4 +49,23 @@ namespace MMO
 			[In][Out] ref uint pcchOut 
 			);
 	}
+
+	/// <summary>
+	/// AssocQueryString search flags.
+	/// </summary>
+	[Flags]
+	internal enum ASSOCF : uint
+	{
+		VERIFY = 0x40,
+		INIT_IGNOREUNKNOWN = 0x400
+	}
+
+	/// <summary>
+	/// AssocQueryString items.
+	/// </summary>
+	internal enum ASSOCSTR
+	{
+		EXECUTABLE = 2,
+		FRIENDLYAPPNAME = 4
+	}
 }
