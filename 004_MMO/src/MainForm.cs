@@ -13,7 +13,7 @@ using Microsoft.Win32;
 using TransfoProxy;
 using GNSS;
 using WebData;
-using PostProcessing;
+using static MMO.PostProcessing;
 
 namespace MMO
 {
@@ -489,7 +489,7 @@ namespace MMO
                         }
                     }
                     break;
-                case RawDataFile.FileFormatType.FENTERA:
+                case RawDataFile.FileFormatType.ASHTECH:
                     // parsed files
                     string[] parsedFilePrefixes = new string[] { "P", "E", "D", "M", "S", "W" };
                     foreach (string t in parsedFilePrefixes)

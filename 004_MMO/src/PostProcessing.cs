@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using GppProxy;
 using System.Collections;
 using Microsoft.Win32;
+using Application = System.Windows.Forms.Application;
 
 namespace MMO
 {
