@@ -148,8 +148,8 @@ namespace GeoDataConverter
             }
         }
         /// <summary>
-        /// Returns false when X, Y or Z is null, because .Value throws and the catch turns it into
-        /// a skipped row.
+        /// Returns false when X, Y or Z (for a builder wanting WGS 84, also latitude, longitude or
+        /// altitude) is null, because .Value throws and the catch turns it into a skipped row.
         /// </summary>
         protected bool fillFeature(ref Feature feature, ProMarkCsvFields proMarkFields)
         {
@@ -161,6 +161,14 @@ namespace GeoDataConverter
                                                 proMarkFields.Y.Value,
                                                 proMarkFields.Z.Value,
                                                 Geometry.CoordinateKindEnum.Local);
+                // A builder wanting WGS 84 (KML, NMEA GGA and GLL) gets the WGS 84 columns.
+                if (builder.WantedCoordinateKind == Geometry.CoordinateKindEnum.Geographic84)
+                {
+                    feature.Geometry = new Geometry(proMarkFields.Lon84.Value,
+                                                    proMarkFields.Lat84.Value,
+                                                    proMarkFields.Alt84.Value,
+                                                    Geometry.CoordinateKindEnum.Geographic84);
+                }
                 feature.Name = proMarkFields.Name;
                 feature.KnownAttributes.DESCRIPTION = proMarkFields.Description;
                 feature.KnownAttributes.LATITUDE_WGS84 = proMarkFields.Lat84;
@@ -317,6 +325,18 @@ namespace GeoDataConverter
                     return false;
                 }
 
+                if (double.TryParse(fields[5], NumberStyles.Any, CultureInfo.InvariantCulture, out tmpDouble))
+                {
+                    lat84 = tmpDouble;
+                }
+                if (double.TryParse(fields[6], NumberStyles.Any, CultureInfo.InvariantCulture, out tmpDouble))
+                {
+                    lon84 = tmpDouble;
+                }
+                if (double.TryParse(fields[7], NumberStyles.Any, CultureInfo.InvariantCulture, out tmpDouble))
+                {
+                    alt84 = tmpDouble;
+                }
                 if (double.TryParse(fields[8],
                                     NumberStyles.Any,
                                     CultureInfo.InvariantCulture,
@@ -965,7 +985,9 @@ namespace GeoDataConverter
             // above zero, so 0 is written as S or W.
             StringBuilder buffer = new StringBuilder();
 
-            double ylocal = Math.Abs(point.Geometry.Y);
+            // Rounded to the written 0.000001 minute first, so 59.9999999 minutes carry into the
+            // degrees instead of giving "60.000000".
+            double ylocal = Math.Round(Math.Abs(point.Geometry.Y) * 60000000) / 60000000;
             int integral = (int)Math.Truncate(ylocal);
             // The fractional part of a degree times 60 gives minutes; the sign is carried
             // separately by the hemisphere letter, which is why Abs is taken first.
@@ -975,7 +997,7 @@ namespace GeoDataConverter
             buffer.Append(',');
             buffer.Append((point.Geometry.Y > 0) ? "N," : "S,");
 
-            double xlocal = Math.Abs(point.Geometry.X);
+            double xlocal = Math.Round(Math.Abs(point.Geometry.X) * 60000000) / 60000000;
             integral = (int)Math.Truncate(xlocal);
             a = (xlocal - integral) * 60;
             // Longitude uses three degree digits where latitude uses two, so both fields keep a
@@ -1046,8 +1068,7 @@ namespace GeoDataConverter
             return 0;
         }
         /// <summary>
-        /// Unlike the GGA digit, this returns "," for a missing status, which supplies the field
-        /// separator only, while the letters are returned without a trailing comma.
+        /// Returns the letter with its trailing comma, or the empty field "," for a missing status.
         /// </summary>
         protected string GetGmpQualityIndicator(Feature point)
         {
@@ -1063,15 +1084,15 @@ namespace GeoDataConverter
                     // R | Fixed
                     // N | Not Available
                     case KnownStatusEnum.NONE:
-                        return "N";
+                        return "N,";
                     case KnownStatusEnum.APPROXIMATED:
-                        return "A";
+                        return "A,";
                     case KnownStatusEnum.DGPS:
-                        return "D";
+                        return "D,";
                     case KnownStatusEnum.FLOAT:
-                        return "F";
+                        return "F,";
                     case KnownStatusEnum.FIXED:
-                        return "R";
+                        return "R,";
                     default:
                         return ",";
                 }
