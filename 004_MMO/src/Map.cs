@@ -643,7 +643,7 @@ namespace MMO
 
 		#region ICustomTypeDescriptor Members
 
-		public AttributeCollection GetAttributes()
+		public System.ComponentModel.AttributeCollection GetAttributes()
 		{
 			return TypeDescriptor.GetAttributes(this, true);
 		}

@@ -876,15 +876,11 @@ namespace MMO
             // calculate number of pixels per meter
             Rectangle imageExtent = this.ClientRectangle;
 
-            IntPtr hdc = graph.GetHdc();
-            // HORZSIZE is the display width in millimetres and HORZRES is the width in pixels, so
-            // this gives metres per pixel. For example, 344 mm over 1366 px is about 0.000252,
-            // which makes a 0.02 m bar about 79 px.
-            double pixelWidth = (GDI32.GetDeviceCaps(hdc, DeviceCap.HORZSIZE) * 0.001) / GDI32.GetDeviceCaps(hdc, DeviceCap.HORZRES);
+            // The resolution in dots per inch (0.0254 m) gives metres per pixel, as in
+            // MapLayer.SetTransformParam. For example, 96 dpi gives about 0.000265, which makes a
+            // 0.02 m bar about 75 px.
+            double pixelWidth = 0.0254 / graph.DpiX;
             int barLength = (int)(length / pixelWidth);
-            // ReleaseHdc must come before any further drawing with graph, because GDI+ calls on a
-            // Graphics fail while its HDC is held.
-            graph.ReleaseHdc();
             Point[] p = new Point[4];
             p[0].X = imageExtent.Left + 5;
             p[0].Y = imageExtent.Bottom - 10;
