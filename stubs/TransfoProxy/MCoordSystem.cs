@@ -271,14 +271,15 @@ namespace TransfoProxy
 		}
 
 		/// <summary>
-		/// Factor from the system's axis unit to metres (projected) or degrees (geographic).
+		/// Factor from the system's axis unit to metres (projected) or radians (geographic), as the
+		/// Areameter takes them.
 		/// </summary>
 		public double GetDefaultUnitsPerUnit()
 		{
 			if (IsNull())
 				return 1.0;
 			if (IsLatLon())
-				return ((GeographicCoordinateSystem)horizontal).AngularUnit.RadiansPerUnit * 180.0 / Math.PI;
+				return ((GeographicCoordinateSystem)horizontal).AngularUnit.RadiansPerUnit;
 			return ((ProjectedCoordinateSystem)horizontal).LinearUnit.MetersPerUnit;
 		}
 
@@ -344,7 +345,7 @@ namespace TransfoProxy
 				}
 				else
 				{
-					double unitsPerDegree = 1.0 / GetDefaultUnitsPerUnit();
+					double unitsPerDegree = Math.PI / 180.0 / GetDefaultUnitsPerUnit();
 					e *= unitsPerDegree;
 					n *= unitsPerDegree;
 				}
@@ -375,8 +376,8 @@ namespace TransfoProxy
 				}
 				else
 				{
-					e *= GetDefaultUnitsPerUnit();
-					n *= GetDefaultUnitsPerUnit();
+					e *= GetDefaultUnitsPerUnit() * 180.0 / Math.PI;
+					n *= GetDefaultUnitsPerUnit() * 180.0 / Math.PI;
 				}
 				e += primeMeridian;
 				geographicToLocalXyz.Transform(ref e, ref n, ref h);
