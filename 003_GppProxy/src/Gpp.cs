@@ -111,7 +111,9 @@ namespace GppProxy
     public enum MDGpsRcvr
     {
         DGPS_RCVR_BASE = 0,
-        DGPS_RCVR_ROVER = 1
+        DGPS_RCVR_ROVER = 1,
+        GPP_RCVR0 = DGPS_RCVR_BASE,
+        GPP_RCVR1 = DGPS_RCVR_ROVER
     }
 
     public enum MDataType
@@ -137,7 +139,8 @@ namespace GppProxy
         GPP_OBJECT_DIF_PROC = 7,
         GPP_OBJECT_VRS_PROC = 8,
         GPP_OBJECT_PRE_PROC = 9,
-        GPP_OBJECT_FORMAT_CONVERTOR = 10
+        GPP_OBJECT_FORMAT_CONVERTOR = 10,
+        M_QUARK_RAW_FILE = GPP_OBJECT_QUARK_FILE
     }
 
     public enum MGppRinexFormat
@@ -183,7 +186,8 @@ namespace GppProxy
         PRN_RECORD = 0x1000,
         LSN_RECORD = 0x2000,
         INT_RECORD = 0x4000,
-        WLF_RECORD = 0x8000
+        WLF_RECORD = 0x8000,
+        M_APPROX_POSITION_XYZ = APP_RECORD
     }
 
     public enum MRawDataType
@@ -193,7 +197,12 @@ namespace GppProxy
         RTCM30 = 2,
         QUARK = 3,
         SIRF = 4,
-        T02 = 5
+        T02 = 5,
+        M_PROMARK_FILE = 6,
+        M_ASHTECH_FILE = FENTERA,
+        M_RINEX_FILE = RINEX,
+        M_QUARK_RAW_FILE = QUARK,
+        M_SIRF_FILE = SIRF
     }
 
     public enum MRawFileType
@@ -215,7 +224,8 @@ namespace GppProxy
         EXTOBSFILE = 14,
         RTCM30FILE = 15,
         QUARKFILE = 16,
-        SIRFFILE = 17
+        SIRFFILE = 17,
+        M_QUARK_OBS_FILE = QUARKFILE
     }
 
     public enum MSystemType
@@ -236,27 +246,27 @@ namespace GppProxy
         /// </summary>
         public static unsafe int MCheckBfile(string path)
         {
-            return Module1.CheckBfile(new StringToAnsiPtr(path).op_Implicit());
+            return Module1.CheckBfile((sbyte*)new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckObsFileExt(string path)
         {
-            return Module1.CheckObsFileExt(new StringToAnsiPtr(path).op_Implicit());
+            return Module1.CheckObsFileExt((sbyte*)new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckQuarkfile(string path)
         {
-            return Module1.CheckQuarkfile(new StringToAnsiPtr(path).op_Implicit());
+            return Module1.CheckQuarkfile((sbyte*)new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckSirffile(string path)
         {
-            return Module1.CheckSirffile(new StringToAnsiPtr(path).op_Implicit());
+            return Module1.CheckSirffile((sbyte*)new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckPromarkfile(string path)
         {
-            return Module1.CheckPromarkfile(new StringToAnsiPtr(path).op_Implicit());
+            return Module1.CheckPromarkfile((sbyte*)new StringToAnsiPtr(path));
         }
 
         /// <summary>
@@ -305,12 +315,24 @@ namespace GppProxy
         }
 
         /// <summary>
-        /// The native return value is discarded, so conversion success is not reported back to the
-        /// caller.
+        /// Thread entry for MGeneralFormatConverter.StartAsync; native 0 becomes code 1, as above.
         /// </summary>
         public static unsafe void MFormatConverterThreadProc(object param)
         {
-            Module1.FormatConverterThreadProc((void*)((MGeneralFormatConverter)param).GetWrappedObject());
+            MGeneralFormatConverter converter = (MGeneralFormatConverter)param;
+            converter.SetCompletCode(Module1.FormatConverterThreadProc((void*)converter.GetWrappedObject()) == 0 ? 1 : 0);
+        }
+
+        /// <summary>
+        /// The name the engine gives the output of a SiRF file; the caller replaces its first
+        /// character with 'Q'.
+        /// </summary>
+        public static unsafe string MGetSiRFTemplate(string fileName)
+        {
+            using (StringToAnsiPtr name = new StringToAnsiPtr(fileName))
+            {
+                return Marshal.PtrToStringAnsi((IntPtr)Module1.GetSiRFTemplate(name));
+            }
         }
 
     }

@@ -4,42 +4,6 @@ using System.Runtime.InteropServices;
 
 namespace GppProxy
 {
-	[StructLayout(LayoutKind.Sequential, Size = 1)]
-	[UnsafeValueType]
-	internal struct GpsTime
-	{
-	}
-
-	[StructLayout(LayoutKind.Sequential, Size = 1)]
-	[UnsafeValueType]
-	internal struct GpsMeasData
-	{
-	}
-
-	[StructLayout(LayoutKind.Sequential, Size = 1)]
-	[UnsafeValueType]
-	internal struct GpsSatData
-	{
-	}
-
-	[StructLayout(LayoutKind.Sequential, Size = 1)]
-	[UnsafeValueType]
-	internal struct GpsRawData
-	{
-	}
-
-	[StructLayout(LayoutKind.Sequential, Size = 1)]
-	[UnsafeValueType]
-	internal struct DGPSAntInfo
-	{
-	}
-
-	[StructLayout(LayoutKind.Sequential, Size = 1)]
-	[UnsafeValueType]
-	internal struct ObservationCode
-	{
-	}
-
 	/// <summary>
 	/// Owns a COM task memory ANSI copy of a string, and frees it on Free, Dispose or finalization.
 	/// After Free, the implicit sbyte* conversion gives a null pointer.
@@ -503,6 +467,11 @@ namespace GppProxy
 	{
 		private unsafe GpsMeasData* gpsMeasData;
 
+		internal unsafe MGpsMeasData(GpsMeasData* gpsMeasData)
+		{
+			this.gpsMeasData = gpsMeasData;
+		}
+
 		~MGpsMeasData()
 		{
 			Dispose(false);
@@ -735,6 +704,11 @@ namespace GppProxy
 				}
 			}
 			satData = ptr5;
+		}
+
+		internal unsafe MGpsSatData(GpsSatData* satData)
+		{
+			this.satData = satData;
 		}
 
 		~MGpsSatData()

@@ -58,6 +58,14 @@ namespace GppProxy
             return completCode;
         }
 
+        /// <summary>
+        /// Prepares the B-files for pre-processing; 0 means success.
+        /// </summary>
+        public unsafe int InitBfiles()
+        {
+            return Module1.DGPSPreProcInitBfiles(preProc);
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Start()
         {

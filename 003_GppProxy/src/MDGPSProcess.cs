@@ -49,6 +49,86 @@ namespace GppProxy
             return completCode;
         }
 
+        private unsafe void FinalizeObject()
+        {
+            DGPSProcess* proc = process;
+            if (proc != null)
+            {
+                Module1.GppDeleteObject(7, (void*)proc);
+                process = null;
+            }
+        }
+
+        /// <summary>
+        /// The folder of the engine's settings.
+        /// </summary>
+        public unsafe void SetProgramPath(string path)
+        {
+            using (StringToAnsiPtr text = new StringToAnsiPtr(path))
+            {
+                NativeMethods.DGPSProcessSetProgramPath(process, text);
+            }
+        }
+
+        public unsafe void SetRawFilePath(MDGpsRcvr rcvr, string path)
+        {
+            using (StringToAnsiPtr text = new StringToAnsiPtr(path))
+            {
+                NativeMethods.DGPSProcessSetRawFilePath(process, (int)rcvr, text);
+            }
+        }
+
+        public unsafe void SetObsInfo(MDGpsRcvr rcvr, ref MDGPSObsInfo obsInfo)
+        {
+            NativeMethods.DGPSProcessSetObsInfo(process, (int)rcvr, obsInfo.Week, obsInfo.SecOfWeek, obsInfo.IsMoving, obsInfo.SiteId, obsInfo.AntHeight);
+        }
+
+        /// <summary>
+        /// ECEF coordinates of the base, in metres.
+        /// </summary>
+        public unsafe void SetBaseSiteCoord(double x, double y, double z)
+        {
+            NativeMethods.DGPSProcessSetBaseSiteCoord(process, x, y, z);
+        }
+
+        public unsafe void SetKnownSiteCoord(int siteId, double x, double y, double z)
+        {
+            NativeMethods.DGPSProcessSetKnownSiteCoord(process, siteId, x, y, z);
+        }
+
+        public unsafe void SetStartTime(int week, double secOfWeek)
+        {
+            NativeMethods.DGPSProcessSetStartTime(process, week, secOfWeek);
+        }
+
+        public unsafe void SetStopTime(int week, double secOfWeek)
+        {
+            NativeMethods.DGPSProcessSetStopTime(process, week, secOfWeek);
+        }
+
+        /// <summary>
+        /// Progress of the running job in percent.
+        /// </summary>
+        public unsafe int GetStatus()
+        {
+            return NativeMethods.DGPSProcessGetStatus(process);
+        }
+
+        /// <summary>
+        /// Copies the next solution of a finished job; false when none is left.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool GetSolution(ref MDGPSSolution solution)
+        {
+            DGPSSolution* next = NativeMethods.DGPSProcessGetSolution(process);
+            if (next == null)
+            {
+                return false;
+            }
+            solution = (MDGPSSolution)Marshal.PtrToStructure((IntPtr)next, typeof(MDGPSSolution));
+            return true;
+        }
+
         /// <summary>
         /// Both branches release through FinalizeObject, so disposing and finalizing behave the
         /// same.

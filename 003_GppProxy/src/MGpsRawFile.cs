@@ -20,6 +20,69 @@ namespace GppProxy
 
         }
 
+        public unsafe void SetFileName(MRawFileType type, string fileName)
+        {
+            using (StringToAnsiPtr name = new StringToAnsiPtr(fileName))
+            {
+                NativeMethods.RawFileSetFileName(rawFile, (int)type, name);
+            }
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Open()
+        {
+            return NativeMethods.RawFileOpen(rawFile);
+        }
+
+        public unsafe void Close()
+        {
+            NativeMethods.RawFileClose(rawFile);
+        }
+
+        /// <summary>
+        /// Time of the first epoch, as a copy.
+        /// </summary>
+        public unsafe MGpsTime BegTime
+        {
+            get
+            {
+                GpsTime* time = NativeMethods.RawFileBegTime(rawFile);
+                return new MGpsTime(NativeMethods.GpsTimeWeek(time), NativeMethods.GpsTimeSecOfWeek(time));
+            }
+        }
+
+        /// <summary>
+        /// Time of the last epoch, as a copy.
+        /// </summary>
+        public unsafe MGpsTime EndTime
+        {
+            get
+            {
+                GpsTime* time = NativeMethods.RawFileEndTime(rawFile);
+                return new MGpsTime(NativeMethods.GpsTimeWeek(time), NativeMethods.GpsTimeSecOfWeek(time));
+            }
+        }
+
+        public unsafe bool IsDualFreq
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return NativeMethods.RawFileIsDualFreq(rawFile);
+            }
+        }
+
+        /// <summary>
+        /// A view of the header held by the raw file; it is valid while this object is.
+        /// </summary>
+        public unsafe MGpsDescriptorRecords Header
+        {
+            get
+            {
+                return new MGpsDescriptorRecords(NativeMethods.RawFileHeader(rawFile));
+            }
+        }
+
         /// <summary>
         /// Clearing the pointer after deletion makes repeated Dispose calls do nothing.
         /// </summary>
