@@ -5,11 +5,13 @@ namespace WebData {
   public class WebFileDownloadStatus
   {
     public enum OperationStep {
-      Downloading, Decompressing
+      Downloading, Decompressing,
+      Download = Downloading, Decompress = Decompressing
     };
 
     public enum StatusCode {
-      Successful, Running, DownloadFailed, DecompressionFailed
+      Successful, Running, DownloadFailed, DecompressionFailed,
+      DownloadError = DownloadFailed, DecompressionError = DecompressionFailed, DecompressError = DecompressionFailed
     };
 
     /// <summary>

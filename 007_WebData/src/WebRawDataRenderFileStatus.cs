@@ -5,15 +5,18 @@ namespace WebData {
   public class WebRawDataRenderFileStatus
   {
     public enum OperationStep {
-      Merging, Copying
+      Merging, Copying,
+      Render = Merging, Merge = Merging, Copy = Copying
     };
 
     public enum StatusCode {
-      Successful, Running, MergeFailed, CopyFailed
+      Successful, Running, MergeFailed, CopyFailed,
+      Error = MergeFailed, MergeError = MergeFailed, CopyError = CopyFailed
     };
 
     public enum DataType {
-      Observation, Navigation
+      Observation, Navigation,
+      Observations = Observation, ObservationData = Observation
     }
 
     public WebRawDataRenderFileStatus(OperationStep operation, DataType content, string fileName)
