@@ -63,7 +63,7 @@ namespace MMO
             int done = 0;
             for (int layerIndex = 0; layerIndex < layers.Count; layerIndex++)
             {
-                VectorLayer layer = layers[layerIndex];
+                VectorLayer layer = (VectorLayer)layers[layerIndex];
                 VectorStorage storage = layer.GetStorage();
                 int count = storage.GetFeatureCount();
                 object owner = builder.BuildLayer(map, layerIndex, layer.LayerName, null, count);
