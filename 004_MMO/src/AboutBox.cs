@@ -19,7 +19,7 @@ namespace MMO
             ClientSize = new Size(300, 110);
 
             LabelX label = new LabelX();
-            label.Text = string.Format("{0}\n{1} {2}", System.Windows.Forms.Application.ProductName, Properties.Resources.Version, System.Windows.Forms.Application.ProductVersion);
+            label.Text = string.Format("{0}\n{1} {2}", System.Windows.Forms.Application.ProductName, Properties.Resources.Version, typeof(AboutBox).Assembly.GetName().Version);
             label.SetBounds(12, 12, 276, 50);
 
             ButtonX okButton = new ButtonX();
