@@ -11,7 +11,8 @@ namespace Tests.MMO
 	static class Dialogs
 	{
 		/// <summary>
-		/// Calls answer for each visible form every 100 ms until it returns true.
+		/// Calls answer with the newest visible form (the dialog on top) every 100 ms until it
+		/// returns true.
 		/// </summary>
 		public static void Answer(Func<Form, bool> answer)
 		{
@@ -19,12 +20,16 @@ namespace Tests.MMO
 			timer.Interval = 100;
 			timer.Tick += delegate
 			{
-				foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+				for (int i = Application.OpenForms.Count - 1; i >= 0; i--)
 				{
-					if (form.Visible && answer(form))
+					Form form = Application.OpenForms[i];
+					if (form.Visible)
 					{
-						timer.Stop();
-						timer.Dispose();
+						if (answer(form))
+						{
+							timer.Stop();
+							timer.Dispose();
+						}
 						return;
 					}
 				}
