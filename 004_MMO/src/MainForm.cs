@@ -21,7 +21,8 @@ namespace MMO
     {
         public const string RawDataFolderName = "GNSS Raw Data";
         public const string ExportFolderName = "Export";
-        private static readonly string[] shapeCoExtensions = { ".dbf", ".shx", ".drw", ".prj" };
+        // .cpg: the code page file the shapefile engine writes beside the .dbf
+        private static readonly string[] shapeCoExtensions = { ".dbf", ".shx", ".drw", ".prj", ".cpg" };
 
         public static Map map = new Map();
         public static MCoordSystemEx coordSystem = new MCoordSystemEx();
@@ -1630,6 +1631,10 @@ namespace MMO
         /// </summary>
         private bool UndoPostProcessing()
         {
+            // Vectors.shp is kept on disk out of the map (for the quality check): open it so that
+            // it is removed with its files.
+            string vectorsFile = Path.Combine(MapFolderPath, MMO.Properties.Resources.Vectors + ".shp");
+            if (PostProcessingDone() && map.GetLayer(vectorsFile) == null) { map.AddLayer(vectorsFile); }
             RemovePostProcessingLayer(MMO.Properties.Resources.Vectors);
             RemovePostProcessingLayer(MMO.Properties.Resources.GoodVectors);
             RemovePostProcessingLayer(MMO.Properties.Resources.BadVectors);
@@ -1710,7 +1715,8 @@ namespace MMO
                     }
                 }
 
-                return (ShapeLayer)map.InsertLayer(layer, destFile);
+                // destFile last named a companion file; the copy is opened by its .shp
+                return (ShapeLayer)map.InsertLayer(layer, Path.Combine(sourceFolder, derivedFileName + ".shp"));
             }
             catch
             {
