@@ -31,6 +31,7 @@ namespace MMO
             ClientSize = new Size(520, 330);
 
             attributeListBox.SetBounds(8, 8, 180, 250);
+            attributeListBox.FormattingEnabled = true;
             attributeListBox.SelectedIndexChanged += new EventHandler(attributeListBox_SelectedIndexChanged);
             propertyGrid.SetBounds(196, 8, 316, 150);
             propertyGrid.ToolbarVisible = false;
@@ -39,6 +40,7 @@ namespace MMO
             menuLabel.Text = Properties.Resources.MenuValues;
             menuLabel.SetBounds(196, 164, 316, 18);
             menuTextBox.Multiline = true;
+            menuTextBox.AcceptsReturn = true;
             menuTextBox.ScrollBars = ScrollBars.Vertical;
             menuTextBox.SetBounds(196, 184, 316, 74);
             menuTextBox.TextChanged += new EventHandler(menuTextBox_TextChanged);

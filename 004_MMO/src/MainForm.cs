@@ -711,6 +711,8 @@ namespace MMO
 
             object tag = node.Tag;
             removeLayerButton.Enabled = (tag is MapLayer);
+            // (emptied first: Mono's grid ignores the same object set again)
+            propertyGrid.SelectedObject = null;
             propertyGrid.SelectedObject = tag;
         }
 
@@ -1307,6 +1309,8 @@ namespace MMO
             if (selectedFeature.IsValid)
             {
                 // display the attributes of the newly selected feature
+                // (emptied first: Mono's grid ignores the same object set again)
+                propertyGrid.SelectedObject = null;
                 propertyGrid.SelectedObject = selectedFeature;
 
                 int count = selectedFeature.PointCount;

@@ -42,8 +42,12 @@ namespace MMO
             if (File.Exists(absolutePath))
             {
                 // Opens the file with the shell's associated application. The property value
-                // itself is returned unchanged.
-                System.Diagnostics.Process.Start(absolutePath);
+                // itself is returned unchanged. Mono cannot shell-open a data file, so on Linux
+                // the desktop's opener is asked.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    System.Diagnostics.Process.Start("xdg-open", "\"" + absolutePath + "\"");
+                else
+                    System.Diagnostics.Process.Start(absolutePath);
             }
             return fileName;
         }

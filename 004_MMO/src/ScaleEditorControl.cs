@@ -23,5 +23,29 @@ namespace MMO
             get { return MapData.VectorLayer.scales[Math.Max(0, SelectedIndex)]; }
             set { SelectedIndex = Math.Max(0, Array.IndexOf(MapData.VectorLayer.scales, value)); }
         }
+
+        // A scale picked with the mouse or the Enter key closes the drop-down as the property
+        // grid does: its holder is hidden and emptied.
+        protected override void OnClick(EventArgs e)
+        {
+            base.OnClick(e);
+            CloseDropDown();
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (e.KeyCode == Keys.Enter)
+            {
+                CloseDropDown();
+            }
+        }
+
+        private void CloseDropDown()
+        {
+            Form holder = FindForm();
+            holder.Hide();
+            holder.Controls.Remove(this);
+        }
     }
 }

@@ -110,6 +110,13 @@ namespace DevComponents.DotNetBar
             }
         }
 
+        /// <summary>A layout asked for while the form was being built is done when the control is shown.</summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            PerformLayout();
+        }
+
         public void BeginInit()
         {
         }
