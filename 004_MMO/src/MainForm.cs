@@ -712,6 +712,8 @@ namespace MMO
 
             object tag = node.Tag;
             removeLayerButton.Enabled = (tag is MapLayer);
+            // (emptied first: Mono's grid ignores the same object set again)
+            propertyGrid.SelectedObject = null;
             propertyGrid.SelectedObject = tag;
         }
 
@@ -1308,6 +1310,8 @@ namespace MMO
             if (selectedFeature.IsValid)
             {
                 // display the attributes of the newly selected feature
+                // (emptied first: Mono's grid ignores the same object set again)
+                propertyGrid.SelectedObject = null;
                 propertyGrid.SelectedObject = selectedFeature;
 
                 int count = selectedFeature.PointCount;
