@@ -32,6 +32,7 @@ namespace MMO
 
             attributeListBox.SetBounds(8, 8, 180, 250);
             attributeListBox.FormattingEnabled = true;
+            attributeListBox.Format += new ListControlConvertEventHandler(attributeListBox_Format);
             attributeListBox.SelectedIndexChanged += new EventHandler(attributeListBox_SelectedIndexChanged);
             propertyGrid.SetBounds(196, 8, 316, 150);
             propertyGrid.ToolbarVisible = false;
@@ -91,8 +92,6 @@ namespace MMO
             {
                 attributeListBox.Items.Add(att);
             }
-            attributeListBox.Format -= new ListControlConvertEventHandler(attributeListBox_Format);
-            attributeListBox.Format += new ListControlConvertEventHandler(attributeListBox_Format);
             attributeListBox.SelectedIndex = Math.Min(selectedIndex, attributeListBox.Items.Count - 1);
             attributeListBox_SelectedIndexChanged(null, EventArgs.Empty);
         }

@@ -53,24 +53,24 @@ namespace MMO
             }
         }
 
-        public IEnumerable<RawDataFile> RoverFiles
+        public List<RawDataFile> RoverFiles
         {
             get { return FindAll(delegate(RawDataFile rd) { return rd.FileType == RawDataFile.DataType.Rover; }); }
         }
 
-        public IEnumerable<RawDataFile> ReferenceFiles
+        public List<RawDataFile> ReferenceFiles
         {
             get { return FindAll(delegate(RawDataFile rd) { return rd.FileType == RawDataFile.DataType.Reference; }); }
         }
 
         public int GetRoverFileCount()
         {
-            return ((List<RawDataFile>)RoverFiles).Count;
+            return RoverFiles.Count;
         }
 
         public int GetReferenceFileCount()
         {
-            return ((List<RawDataFile>)ReferenceFiles).Count;
+            return ReferenceFiles.Count;
         }
 
         /// <summary>

@@ -68,6 +68,7 @@ namespace MMO
                 int count = storage.GetFeatureCount();
                 object owner = builder.BuildLayer(map, layerIndex, layer.LayerName, null, count);
                 bool is3D = storage.HasKnownDimension() && storage.GetDimension() == Dimension.MAP_2D3D;
+                GeometryType geometryType = storage.GetGeometryType();
                 Line line = layer.NewLine();
 
                 for (int index = 0; index < count; index++)
@@ -80,7 +81,7 @@ namespace MMO
                     List<Geometry> vertices = new List<Geometry>();
                     double x = 0.0, y = 0.0, z = 0.0;
                     bool ok = true;
-                    switch (storage.GetGeometryType())
+                    switch (geometryType)
                     {
                         case GeometryType.POINT:
                             ok = storage.GetPoint(index, ref x, ref y, ref z) && AddVertex(vertices, x, y, z, is3D);
@@ -96,7 +97,7 @@ namespace MMO
 
                     if (ok && vertices.Count > 0)
                     {
-                        switch (storage.GetGeometryType())
+                        switch (geometryType)
                         {
                             case GeometryType.POINT:
                                 feature.Geometry = vertices[0];
