@@ -9,6 +9,7 @@ using global::MMO;
 using MapData;
 using Tests.GppProxy;
 using Xunit;
+using static Tests.MMO.RawDataTests;
 using Resources = global::MMO.Properties.Resources;
 
 namespace Tests.MMO
@@ -21,10 +22,7 @@ namespace Tests.MMO
 	/// </summary>
 	public class ProcessingTests : IDisposable
 	{
-		// Base at 45.2 N, 5.7 E, 250 m (UTM zone 31N); rover 300 m east of it.
-		const double BaseX = 4479763.018, BaseY = 447139.793, BaseZ = 4503215.022;
-		static readonly double RoverX = BaseX - Math.Sin(5.7 * Math.PI / 180) * 300, RoverY = BaseY + Math.Cos(5.7 * Math.PI / 180) * 300;
-		static readonly DateTime Start = new DateTime(2024, 3, 5, 10, 0, 0);
+		// Base and rover as in RawDataTests: 45.2 N, 5.7 E, 250 m (UTM zone 31N), rover 300 m east.
 
 		readonly string root = Path.Combine(Path.GetTempPath(), "ProcessingTests" + Guid.NewGuid().ToString("N"));
 		readonly string folder;

@@ -22,9 +22,9 @@ namespace Tests.MMO
 	public class RawDataTests : IDisposable
 	{
 		// Base at 45.2 N, 5.7 E, 250 m (UTM zone 31N); rover 300 m east of it.
-		const double BaseX = 4479763.018, BaseY = 447139.793, BaseZ = 4503215.022;
-		static readonly double RoverX = BaseX - Math.Sin(5.7 * Math.PI / 180) * 300, RoverY = BaseY + Math.Cos(5.7 * Math.PI / 180) * 300;
-		static readonly DateTime Start = new DateTime(2024, 3, 5, 10, 0, 0);
+		internal const double BaseX = 4479763.018, BaseY = 447139.793, BaseZ = 4503215.022;
+		internal static readonly double RoverX = BaseX - Math.Sin(5.7 * Math.PI / 180) * 300, RoverY = BaseY + Math.Cos(5.7 * Math.PI / 180) * 300;
+		internal static readonly DateTime Start = new DateTime(2024, 3, 5, 10, 0, 0);
 
 		readonly string root = Path.Combine(Path.GetTempPath(), "RawDataTests" + Guid.NewGuid().ToString("N"));
 		readonly string baseObs, roverObs;
