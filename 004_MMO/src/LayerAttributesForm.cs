@@ -105,6 +105,8 @@ namespace MMO
         private void attributeListBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             VectorLayer.MapLayerAttributeDefinition att = SelectedAttribute;
+            // (emptied first: Mono's grid ignores the same object set again)
+            propertyGrid.SelectedObject = null;
             propertyGrid.SelectedObject = att;
             removeButton.Enabled = att != null && att.isNew;
             bool isMenu = att != null && att.LayerAttributeType == VectorLayer.MapLayerAttributeType.Menu;

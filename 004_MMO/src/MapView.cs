@@ -615,6 +615,11 @@ namespace MMO
         /// <param name="e">The <see cref="System.Windows.Forms.MouseEventArgs"/> instance containing the event data.</param>
         private void MapView_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
+            // Windows gives the map view the focus on a press, so that the wheel reaches it;
+            // Mono does not.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                this.Focus();
+
             // cancel measurment on right click
             if (this.IsMeasurementActive() && e.Button == System.Windows.Forms.MouseButtons.Right)
             {

@@ -164,6 +164,9 @@ namespace MMO
 
             public override void SetValue(object component, object value)
             {
+                // The feature's record is read again first, so that fields edited through other
+                // descriptors since this one was made keep their values.
+                storage.GetAttributes(indexFeature, ref values);
                 switch (attributes[indexField].type)
                 {
                     case MapData.AttributeType.Text:
@@ -172,10 +175,7 @@ namespace MMO
                         if (value is string)
                         {
                             values.SetText(indexField, (string)value);
-                            // The whole values collection is written back for this feature. The
-                            // same values instance is shared by every descriptor from one
-                            // GetProperties call, so edits made through one are visible through
-                            // the others.
+                            // The whole values collection is written back for this feature.
                             storage.SetAttributes(indexFeature, values);
                         }
                         break;

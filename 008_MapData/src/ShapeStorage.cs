@@ -360,6 +360,19 @@ namespace MapData
                         writer.Write();
                     }
                 }
+                // The writer leaves a length of 0 in the headers of a file without records; the
+                // header alone is 50 words long.
+                if (shapes.Count == 0)
+                {
+                    foreach (string extension in new[] { ".shp", ".shx" })
+                    {
+                        using (FileStream file = new FileStream(Path.ChangeExtension(filePath, extension), FileMode.Open))
+                        {
+                            file.Position = 24;
+                            file.Write(new byte[] { 0, 0, 0, 50 }, 0, 4);
+                        }
+                    }
+                }
                 return true;
             }
             catch

@@ -52,8 +52,9 @@ namespace TransfoProxy
 		}
 
 		/// <summary>
-		/// A text that does not parse, or needs what is not available, answers false and leaves
-		/// the current system as it is, whatever keepCurrent says.
+		/// A text that does not parse, needs what is not available or has an ellipsoid whose
+		/// semi-major axis is not positive answers false and leaves the current system as it is,
+		/// whatever keepCurrent says.
 		/// </summary>
 		public bool SetFromWKT(string wkt, bool keepCurrent)
 		{
@@ -97,6 +98,8 @@ namespace TransfoProxy
 					geographic = projected.GeographicCoordinateSystem;
 					projection = EngineProjection(projected.Projection, geographic.HorizontalDatum.Ellipsoid);
 				}
+				if (!(geographic.HorizontalDatum.Ellipsoid.SemiMajorAxis > 0.0))
+					return false;
 
 				HorizontalDatum datum = factory.CreateHorizontalDatum(LOCAL, DatumType.HD_Geocentric,
 					geographic.HorizontalDatum.Ellipsoid,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
@@ -326,13 +327,16 @@ namespace Tests.MMO
 			GridItem kind = GridRow(grid, "Kind");
 			Assert.Equal(new[] { "Oak", "Pine" }, kind.PropertyDescriptor.Converter.GetStandardValues((ITypeDescriptorContext)kind).Cast<string>());
 
+			// Two fields edited on one selection, each through its own row as Mono's grid makes them.
 			name.PropertyDescriptor.SetValue(grid.SelectedObject, "Elm");
+			kind.PropertyDescriptor.SetValue(grid.SelectedObject, "Pine");
 
 			ShapeStorage back = new ShapeStorage(trees);
 			Assert.True(back.Open());
 			global::MapData.AttributeCollection values = new global::MapData.AttributeCollection();
 			Assert.True(back.GetAttributes(1, ref values));
 			Assert.Equal("Elm", values.GetText(0));
+			Assert.Equal("Pine", values.GetText(1));
 		}
 
 		[Theory]
@@ -428,14 +432,15 @@ namespace Tests.MMO
 		public void NewSystemRefusesAnInvalidParameterThenGoesToUserCslAndIsListedAgain()
 		{
 			string userCsl = Path.Combine(root, "User.csl");
-			string refusal = null;
+			List<string> refusals = new List<string>();
+			string semiMajorAxis = null;
 			bool stripUnderPages = false;
 			int step = 0;
 			Dialogs.Answer(delegate(Form form)
 			{
 				if (Dialogs.MessageText(form) != null)
 				{
-					refusal = Dialogs.MessageText(form);
+					refusals.Add(Dialogs.MessageText(form));
 					form.Close();
 				}
 				else if (form is CoordinateSystemForm && step == 0)
@@ -443,9 +448,10 @@ namespace Tests.MMO
 					step = 1;
 					Dialogs.Post(form, delegate { Dialogs.Call(form, "newButton_Click", null, EventArgs.Empty); });
 				}
-				else if (form is CoordinateSystemParamForm && step < 3)
+				else if (form is CoordinateSystemParamForm && step < 4)
 				{
 					TextBoxX[] values = Dialogs.Field<TextBoxX[]>(form, "paramTextBox");
+					TextBoxX a = Dialogs.Field<TextBoxX>(form, "aTextBox");
 					if (step++ == 1)
 					{
 						// The tab strip lies under the pages, which fill the control from its top.
@@ -457,11 +463,18 @@ namespace Tests.MMO
 						Dialogs.Field<TextBoxX>(form, "systemNameTextBox").Text = "Site Grid";
 						values[1].Text = "east";
 					}
-					else
+					else if (step == 3)
+					{
+						// An ellipsoid without size is refused by SetFromWKT.
 						values[1].Text = "12";
+						semiMajorAxis = a.Text;
+						a.Text = "0";
+					}
+					else
+						a.Text = semiMajorAxis;
 					Dialogs.Post(form, delegate { Dialogs.Field<ButtonX>(form, "okButton").PerformClick(); });
 				}
-				else if (form is CoordinateSystemForm && step == 3)
+				else if (form is CoordinateSystemForm && step >= 3)
 				{
 					Dialogs.Post(form, delegate { form.DialogResult = DialogResult.OK; });
 					return true;
@@ -473,7 +486,7 @@ namespace Tests.MMO
 				Assert.Equal(DialogResult.OK, form.ShowDialog());
 
 			Assert.True(stripUnderPages);
-			Assert.Equal(global::MMO.Properties.Resources.PleaseEnterNumber, refusal);
+			Assert.Equal(new[] { global::MMO.Properties.Resources.PleaseEnterNumber, global::MMO.Properties.Resources.InvalidParameters }, refusals);
 			string line = Assert.Single(File.ReadAllLines(userCsl));
 			Assert.StartsWith("COMPD_CS[\"USER/NEW/Site Grid\",PROJCS[", line);
 			Assert.Contains("PARAMETER[\"central_meridian\",12]", line);

@@ -183,6 +183,13 @@ namespace Tests.MapData
 
 			Assert.True(new ShapeStorage(path).Create(GeometryType.GEOMETRY_LINE, Dimension.MAP_2D3D));
 
+			// The new empty layer's headers give the file length of the header alone, 50 words.
+			foreach (string file in new[] { path, Path.ChangeExtension(path, ".shx") })
+			{
+				byte[] header = File.ReadAllBytes(file);
+				Assert.Equal(100, header.Length);
+				Assert.Equal(50, header[24] << 24 | header[25] << 16 | header[26] << 8 | header[27]);
+			}
 			ShapeStorage reopened = Reopen(path);
 			Assert.Equal(GeometryType.ARC, reopened.GetGeometryType());
 			Assert.Equal(0, reopened.GetFeatureCount());
