@@ -2734,7 +2734,11 @@ namespace MMO
                     {
                         try
                         {
-                            System.Diagnostics.Process.Start(fileName);
+                            // Mono cannot shell-open a data file: on Linux the desktop's opener.
+                            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                                System.Diagnostics.Process.Start("xdg-open", "\"" + fileName + "\"");
+                            else
+                                System.Diagnostics.Process.Start(fileName);
                         }
                         catch
                         {

@@ -80,6 +80,9 @@ namespace MMO
             ProgressPercentage = 100;
             cancelButton.Text = Properties.Resources.Close;
             StatusText = (exportFileNames.Count > 0) ? Properties.Resources.Completed : Properties.Resources.FailedToWriteFiles;
+            // On Linux the type is read from an exported file, so the search is made again now.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                foundAssociatedApplication = SearchAssociatedApplication();
             openFileButton.Enabled = (exportFileNames.Count > 0) && foundAssociatedApplication;
         }
 
@@ -167,6 +170,8 @@ namespace MMO
 
         private bool SearchAssociatedApplication()
         {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                return SearchDesktopApplication();
             string verb = "";
             string fullPath = "";
             string ext = Path.GetExtension(exportFileName);
@@ -211,6 +216,55 @@ namespace MMO
             // file name.
             openFileButton.Text = string.Format(Properties.Resources.OpenFilesWith, !string.IsNullOrEmpty(verb) ? verb : Path.GetFileName(fullPath));
             return true;
+        }
+
+        /// <summary>
+        /// Linux has no shlwapi: the desktop's xdg-mime gives the first exported file's type and
+        /// that type's default application, named on the button by its desktop entry. False while
+        /// no file is written, when nothing is associated or when xdg-utils is not installed.
+        /// </summary>
+        private bool SearchDesktopApplication()
+        {
+            string type = exportFileNames.Count > 0 ? XdgMime("query filetype \"" + exportFileNames[0] + "\"") : "";
+            string desktopId = type.Length > 0 ? XdgMime("query default " + type) : "";
+            if (desktopId.Length == 0) return false;
+            string name = Path.GetFileNameWithoutExtension(desktopId);
+            string dataDirs = (Environment.GetEnvironmentVariable("XDG_DATA_HOME") ?? Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".local/share"))
+                + ":" + (Environment.GetEnvironmentVariable("XDG_DATA_DIRS") ?? "/usr/local/share:/usr/share");
+            foreach (string dataDir in dataDirs.Split(':'))
+            {
+                string entry = Path.Combine(Path.Combine(dataDir, "applications"), desktopId);
+                if (File.Exists(entry))
+                {
+                    name = Array.Find(File.ReadAllLines(entry), line => line.StartsWith("Name=")).Substring(5);
+                    break;
+                }
+            }
+            openFileButton.Text = string.Format(Properties.Resources.OpenFilesWith, name);
+            return true;
+        }
+
+        /// <summary>
+        /// What xdg-mime prints for the arguments, "" when it fails or is not installed.
+        /// </summary>
+        private static string XdgMime(string arguments)
+        {
+            try
+            {
+                System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("xdg-mime", arguments);
+                info.UseShellExecute = false;
+                info.RedirectStandardOutput = true;
+                using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(info))
+                {
+                    string output = process.StandardOutput.ReadToEnd().Trim();
+                    process.WaitForExit();
+                    return process.ExitCode == 0 ? output : "";
+                }
+            }
+            catch
+            {
+                return "";
+            }
         }
 
         private void VectorLayerExportForm_Load(object sender, EventArgs e)
