@@ -98,14 +98,27 @@ namespace Tests.MMO
 			Assert.Equal(layers.Length, MainForm.map.GetLayerCount());
 		}
 
-		/// <summary>Types a file name into Mono's file dialog, picks its type and presses Open or Save.</summary>
+		/// <summary>
+		/// Types a file name into Mono's file dialog, picks its type and presses Open or Save, each
+		/// once the dialog has listed its folder: Mono lists it on a thread of its own, which ends
+		/// the process if the dialog is closed before the list is handed back.
+		/// </summary>
 		static bool AnswerFileDialog(Form form, string fileName, int filterIndex)
 		{
 			ComboBox[] boxes = form.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).ToArray();
 			Button button = form.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "Open" || b.Text == "Save");
 			if (boxes.Length != 2 || button == null)
 				return false;
-			boxes[0].SelectedIndex = filterIndex - 1;
+			Control view = form.Controls.Cast<Control>().First(c => c.GetType().Name == "MWFFileView");
+			System.Threading.Thread lister = Dialogs.Field<System.Threading.Thread>(Dialogs.Field<object>(view, "vfs"), "worker");
+			if (lister != null && lister.IsAlive)
+				return false;
+			if (boxes[0].SelectedIndex != filterIndex - 1)
+			{
+				// Another type lists the folder again.
+				boxes[0].SelectedIndex = filterIndex - 1;
+				return false;
+			}
 			boxes[1].Text = fileName;
 			Dialogs.Post(form, delegate { button.PerformClick(); });
 			return true;

@@ -30,6 +30,10 @@ namespace WebDataTests
 		public ArchiveServer(string root)
 		{
 			this.root = root;
+			// Mono's HTTP client leaves a timer of this idle time (100 s by default) for each turn of
+			// a connection's scheduler. Left in the test domain, they make the timer thread sort a
+			// long list as the domain unloads, and an abort caught in that sort hangs the unload.
+			ServicePointManager.MaxServicePointIdleTime = 100;
 			listener.Prefixes.Add(Address);
 			listener.Start();
 			new Thread(Serve) { IsBackground = true }.Start();
