@@ -340,10 +340,9 @@ namespace GppProxy
 
 		public unsafe void SetAntModel(string antModel)
 		{
-			// The ANSI copy of the string lives in COM task memory until this wrapper is
-			// finalized, because it is not disposed here.
-			StringToAnsiPtr stringToAnsiPtr = new StringToAnsiPtr(antModel);
-			NativeMethods.AntInfoSetAntModel(antInfo, stringToAnsiPtr);
+			// The ANSI copy of the string lives in COM task memory until the native call returns.
+			using (StringToAnsiPtr stringToAnsiPtr = new StringToAnsiPtr(antModel))
+				NativeMethods.AntInfoSetAntModel(antInfo, stringToAnsiPtr);
 		}
 
 		public unsafe void SetZenithGrid(double ZEN1, double ZEN2, double DZEN)

@@ -68,7 +68,7 @@ namespace MMO
         public const string CS_PCN_Gauss_Cruger = "Gauss_Kruger";
         public const string CS_PCN_Transverse_Mercator_GGRS87 = "Transverse_Mercator_GGRS87";
 
-        const int NUMBER_PRTYPE = 21;
+        const int NUMBER_PRTYPE = 22;
 
         const string USER = "USER";
         const string NEW_DATUM = "NEW";
@@ -169,8 +169,8 @@ namespace MMO
             {
                 if (arrayProjectionTypes.Count == 0)
                 {
-                    // The list is static and filled once per process. NUMBER_PRTYPE (21) limits
-                    // how many entries CSnameControlFromWKT compares, and the projection names are
+                    // The list is static and filled once per process. NUMBER_PRTYPE (22) is how
+                    // many entries CSnameControlFromWKT compares, and the projection names are
                     // accepted only if found there.
                     arrayProjectionTypes.Add(NO_PROJECTION);
                     arrayProjectionTypes.Add(CS_PCN_Cassini_Soldner);
@@ -675,7 +675,7 @@ namespace MMO
 
                             // Create the list of the projection types
                             int iPrType;
-                            // Only projection names in the first NUMBER_PRTYPE (21) entries of
+                            // Only projection names in the NUMBER_PRTYPE (22) entries of
                             // arrayProjectionTypes are accepted. An unknown projection clears
                             // m_changedWKT, so the line is dropped.
                             for (iPrType = 0; iPrType < NUMBER_PRTYPE; iPrType++)
@@ -915,6 +915,7 @@ namespace MMO
                 iReturn = false;
             }
 
+            m_pCSDataDlg.Dispose();
             return iReturn;
         }
 
@@ -928,6 +929,7 @@ namespace MMO
 
             int numberCSL = 0;
             List<string> arrayCSL = new List<string>();
+            bool readFailed = false;
 
             // User Coordinate System List processing.
             try
@@ -935,12 +937,21 @@ namespace MMO
                 string[] strArrayCSL = File.ReadAllLines(strUserFile);
                 foreach (string strLine in strArrayCSL)
                 {
-                    arrayCSL.Add(strLine.Substring(0, strLine.Length - 1));
+                    // Blank lines are skipped, as LoadCSL skips them.
+                    if (strLine.Length > 0)
+                        arrayCSL.Add(strLine.Substring(0, strLine.Length - 1));
                 }
                 numberCSL = arrayCSL.Count;                                
             }
-            catch
+            catch (Exception ex)
             {
+                // A missing file only means no user system yet. One that cannot be read is not
+                // rewritten below, so its entries are kept.
+                if (File.Exists(strUserFile))
+                {
+                    readFailed = true;
+                    MessageBoxEx.Show(ex.Message);
+                }
             }
 
             int i;
@@ -953,11 +964,9 @@ namespace MMO
             if (i < numberCSL)
             {
                 arrayCSL[i] = szLine;
-                // User-file lines are the last numberCSL entries of arrayWKT, so index i in the
-                // file is index i + m_iSystems_count - numberCSL in arrayWKT. This relies on the
-                // file being unchanged since load, and on the initial system not having been
-                // appended after it.
-                arrayWKT[i + m_iSystems_count - numberCSL] = szLine;
+                // The loaded entry of that name is replaced: skipped user lines and an appended
+                // initial system leave no fixed offset between the file and arrayWKT.
+                arrayWKT[arrayWKT.FindIndex(w => GSCOGetFilterDatumGridName(w) == szInsert)] = szLine;
             }
             else if (i == numberCSL)
             {
@@ -972,14 +981,17 @@ namespace MMO
                     if (szDatumName == m_pCSDataDlg.newDatumName)
                     {
                         arrayCSL.Insert(j, szLine);
-                        arrayWKT.Insert(j + m_iSystems_count - numberCSL, szLine);
+                        int k = arrayWKT.FindIndex(w => GSCOGetFilterDatumGridName(w) == szDatumGridName);
+                        arrayWKT.Insert(k >= 0 ? k : arrayWKT.Count, szLine);
                         break;
                     }
                 }
                 if (j == numberCSL)
                 {
                     arrayCSL.Add(szLine);
-                    arrayWKT.Add(szLine);
+                    // After the last user entry, which an appended initial system may follow.
+                    int k = arrayWKT.FindLastIndex(w => GSCOGetFilterName(GSCOGetFilterDatumGridName(w)) == USER);
+                    arrayWKT.Insert(k >= 0 ? k + 1 : arrayWKT.Count, szLine);
                 }
 
                 numberCSL++;
@@ -992,6 +1004,8 @@ namespace MMO
             }
 
             // User Coordinate System List creation.
+            if (readFailed)
+                return;
             try
             {
                 string[] writeArrayCSL = new string[numberCSL];
@@ -1002,8 +1016,10 @@ namespace MMO
                 }
                 File.WriteAllLines(strUserFile, writeArrayCSL );
             }
-            catch
+            catch (Exception ex)
             {
+                // The system stays listed for this session; the user is told it was not saved.
+                MessageBoxEx.Show(ex.Message);
             }
         }
 

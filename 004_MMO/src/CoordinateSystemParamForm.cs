@@ -885,13 +885,14 @@ namespace MMO
                 String datumGridXmlName = "USER/" + newDatumName;
                 if (projectionComboBox.SelectedIndex == 0)
                 {
+                    isNewSystemLatLong = true;
                     datumGridXmlName += "/" + Properties.Resources.LatitudeLongitude;
                 }
                 else
                 {
                     // These results are only set when validation gets this far. The caller should
                     // read newDatumName, newGridName and isNewSystemLatLong only after an OK
-                    // close. isNewSystemLatLong is never set back to true here.
+                    // close.
                     isNewSystemLatLong = false;
                     newGridName = systemNameTextBox.Text;
                     datumGridXmlName += "/" + newGridName;

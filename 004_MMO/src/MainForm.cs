@@ -890,12 +890,14 @@ namespace MMO
                             LinearGradientBrush brush = new LinearGradientBrush(rect, Color.Blue, Color.LightBlue, LinearGradientMode.Vertical);
                             brush.SetSigmaBellShape(0.5f, 0.8f);
                             e.Graphics.FillRectangle(brush, rect);
+                            brush.Dispose();
                         }
                         else
                         {
                             LinearGradientBrush brush = new LinearGradientBrush(rect, Color.FromArgb(255, 200, 100), Color.FromArgb(255, 255, 128), LinearGradientMode.Vertical);
                             brush.SetSigmaBellShape(0.5f, 0.8f);
                             e.Graphics.FillRectangle(brush, rect);
+                            brush.Dispose();
                         }
 
                         e.Graphics.DrawRectangle(Pens.Black, rect);

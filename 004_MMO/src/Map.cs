@@ -177,7 +177,7 @@ namespace MMO
 		/// </summary>
 		public MapLayer AddNewLayer(string layerFilePath, GeometryType type, Dimension dm)
 		{
-			string ext = Path.GetExtension(layerFilePath);
+			string ext = Path.GetExtension(layerFilePath).ToLower();
 			if (ext == ".shp")
 			{
 				ShapeLayer layer = new ShapeLayer(layerFilePath);
@@ -222,7 +222,7 @@ namespace MMO
 		}
 		public MapLayer InsertNewLayer(MapLayer before, string layerFilePath, GeometryType type, Dimension dm)
 		{
-			string ext = Path.GetExtension(layerFilePath);
+			string ext = Path.GetExtension(layerFilePath).ToLower();
 			if (ext == ".shp")
 			{
 				ShapeLayer layer = new ShapeLayer(layerFilePath);

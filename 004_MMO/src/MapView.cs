@@ -203,6 +203,7 @@ namespace MMO
 
                     this.scaleIndex--;
                 }
+                graph.Dispose();
             }
 
             this.dxPan = 0;
@@ -604,6 +605,10 @@ namespace MMO
             graph.FillRectangle(Brushes.White, rect);
             graph.DrawRectangle(Pens.Black, rect);
             graph.DrawString(text, font, Brushes.Black, point2, format);
+            mainPen.Dispose();
+            fillBrush.Dispose();
+            font.Dispose();
+            format.Dispose();
         }
 
         #endregion
@@ -753,6 +758,7 @@ namespace MMO
             Graphics graph = e.Graphics;
             Brush whiteBrush = new SolidBrush(Color.White);
             graph.FillRectangle(whiteBrush, this.ClientRectangle);
+            whiteBrush.Dispose();
 
             // Before Program.theMainForm exists, only the white background is painted.
             if (Program.theMainForm != null)
@@ -840,7 +846,8 @@ namespace MMO
 
                         int penSize = 2;
                         Color penColor = Color.FromArgb(255, 128, 0);
-                        graph.DrawRectangle(new Pen(penColor, (float)penSize), p.X - 7, p.Y - 7, 15, 15);
+                        using (Pen pen = new Pen(penColor, (float)penSize))
+                            graph.DrawRectangle(pen, p.X - 7, p.Y - 7, 15, 15);
                     }
                 }
             }
@@ -907,6 +914,9 @@ namespace MMO
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Far;
             graph.DrawString(text, font, brush, pp, format);
+            font.Dispose();
+            brush.Dispose();
+            format.Dispose();
         }
 
         /// <summary>
@@ -972,7 +982,7 @@ namespace MMO
                         else
                         {
                             // it should be an integer or 0.5
-                            double error = Math.Floor(localDist) - localDist;
+                            double error = localDist - Math.Floor(localDist);
                             if ((error < maxError) || ((error > 0.5 - maxError) && (error < (0.5 + maxError))))
                             {
                                 break;

@@ -23,8 +23,11 @@ namespace MMO
         public override System.Drawing.Design.UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
         {
             string fileName = context.PropertyDescriptor.GetValue(context.Instance) as string;
+            // An unset value, or no folder for an unsaved map, offers no button.
+            if (fileName == null || mediaFolder == null)
+                return base.GetEditStyle(context);
             // Any directory in the stored value is dropped and the name is resolved against
-            // mediaFolder. A null value makes Path.Combine throw.
+            // mediaFolder.
             string absolutePath = Path.Combine(mediaFolder, Path.GetFileName(fileName));
             if (File.Exists(absolutePath))
             {

@@ -492,12 +492,12 @@ namespace MMO
                         GPP.GetStatus()));
             }
             int processResult = GPP.GetCompletCode();
-            // Any non-zero completion code counts as failure, and the processor is not disposed on
-            // this path.
+            // Any non-zero completion code counts as failure.
             if (processResult != 0)
             {
                 roverFile.OnProcessFileError(new RawDataProcessFileStatus(roverFile.FileName, baseFile.FileName,
                     RawDataProcessFileStatus.StatusCode.Failed));
+                GPP.Dispose();
                 return false;
             }
             MDGPSSolution solution = default(MDGPSSolution);

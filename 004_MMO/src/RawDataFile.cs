@@ -357,7 +357,7 @@ namespace MMO
                 return false;
             }
 
-            StreamReader sr;
+            StreamReader sr = null;
             string s;
             string[] fields;
             CultureInfo bwCultInfo = Thread.CurrentThread.CurrentCulture;
@@ -372,8 +372,8 @@ namespace MMO
                 s = sr.ReadLine();
                 fields = s.Split(',');
                 // Switches to the invariant culture so '.' parses as the decimal separator
-                // whatever the user's locale is. The catch puts the culture back too, but the
-                // reader is not closed on that path.
+                // whatever the user's locale is. The catch puts the culture back too, and closes
+                // the reader.
                 Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
                 xLocal = double.Parse(fields[2]);
                 yLocal = double.Parse(fields[3]);
@@ -384,6 +384,8 @@ namespace MMO
             catch
             {
                 Thread.CurrentThread.CurrentCulture = bwCultInfo;
+                if (sr != null)
+                    sr.Close();
                 // A short line, a field that is not a number or an unreadable file all end here,
                 // and the out values may then be partly set.
                 return false;

@@ -5,22 +5,21 @@ using System.Drawing;
 namespace MMO
 {
     /// <summary>
-    /// Thin P/Invoke wrappers for window scrolling and the system beep; callers pass native handles
-    /// and flag values straight through.
+    /// Thin P/Invoke wrappers for window scrolling, the system beep and freeing an icon; callers
+    /// pass native handles and flag values straight through.
     /// </summary>
     class User32
     {
         /// <summary>
-        /// Field order is left, right, top, bottom, so the layout differs from the Win32 RECT order
-        /// of left, top, right, bottom.
+        /// Fields in the Win32 RECT order of left, top, right, bottom.
         /// </summary>
         [Serializable]
         [StructLayout(LayoutKind.Sequential)]
         public struct RECT
         {
             public int left;
-            public int right;
             public int top;
+            public int right;
             public int bottom;
             public RECT(Rectangle rect)
             {
@@ -53,5 +52,7 @@ namespace MMO
             uint flags);
         [DllImport("User32.dll")]
         public static extern void MessageBeep(uint uType);
+        [DllImport("user32.dll")]
+        public static extern bool DestroyIcon(IntPtr hIcon);
     }
 }

@@ -200,7 +200,8 @@ namespace MMO
         {
             // The 15 by 15 selection frame uses the same 7-pixel offset, so it surrounds the
             // symbol drawn just below.
-            graph.DrawRectangle(new Pen(selectionColor, 2), screenPoint.X - 7, screenPoint.Y - 7, 15, 15);
+            using (Pen pen = new Pen(selectionColor, 2))
+                graph.DrawRectangle(pen, screenPoint.X - 7, screenPoint.Y - 7, 15, 15);
             symbols.Draw(graph, screenPoint.X - 7, screenPoint.Y - 7, symbolIndex);
         }
         protected override void DrawPointSymbolAsImage(Graphics graph, Point screenPoint)
@@ -1136,6 +1137,7 @@ namespace MMO
                     atts = editor.AttributeCollection;
                     atts.Save();
                 }
+                editor.Dispose();
 
                 return atts;
             }
@@ -1189,7 +1191,7 @@ namespace MMO
                             intScale = MapData.VectorLayer.scales[i];
                             return intScale;
                         }
-                        else
+                        else if (i == MapData.VectorLayer.scales.Length - 1)
                         {
                             intScale = MapData.VectorLayer.scales[MapData.VectorLayer.scales.Length - 1];
                         }

@@ -79,7 +79,8 @@ namespace MMO
             if (Cancelled) return;
             ProgressPercentage = 100;
             cancelButton.Text = Properties.Resources.Close;
-            StatusText = (exportFileNames.Count > 0) ? Properties.Resources.Completed : Properties.Resources.FailedToWriteFiles;
+            // Completed only when every file was written: one KML, or one text file per layer.
+            StatusText = (exportFileNames.Count > 0 && exportFileNames.Count == (ExportFormat == ExportType.ASCII ? layers.Count : 1)) ? Properties.Resources.Completed : Properties.Resources.FailedToWriteFiles;
             // On Linux the type is read from an exported file, so the search is made again now.
             if (Environment.OSVersion.Platform == PlatformID.Unix)
                 foundAssociatedApplication = SearchAssociatedApplication();
@@ -101,10 +102,11 @@ namespace MMO
             if (Cancelled) return;
             try
             {
-                StreamWriter writer = new StreamWriter(exportFileName);
-                XmlSerializer ser = new XmlSerializer(builder.Result.GetType());
-                ser.Serialize(writer, builder.Result);
-                writer.Close();
+                using (StreamWriter writer = new StreamWriter(exportFileName))
+                {
+                    XmlSerializer ser = new XmlSerializer(builder.Result.GetType());
+                    ser.Serialize(writer, builder.Result);
+                }
                 // The path is added only after serialization finishes, so a failed write leaves
                 // the list empty and DoWork reports FailedToWriteFiles.
                 exportFileNames.Add(exportFileName);
@@ -153,14 +155,15 @@ namespace MMO
                     + "." + mapLayer.LayerName + Path.GetExtension(exportFileName));
                 try
                 {
-                    StreamWriter writer = new StreamWriter(fileName);
-                    foreach (string line in builder.Result)
+                    using (StreamWriter writer = new StreamWriter(fileName))
                     {
-                        writer.WriteLine(line);
+                        foreach (string line in builder.Result)
+                        {
+                            writer.WriteLine(line);
+                        }
                     }
-                    writer.Close();
-                    // A layer whose file fails to write is skipped silently and the other layers
-                    // continue. Only successful paths are listed.
+                    // A layer whose file fails to write is skipped and the other layers continue.
+                    // Only successful paths are listed, and DoWork then reports the failure.
                     exportFileNames.Add(fileName);
                 }
                 catch
@@ -204,7 +207,9 @@ namespace MMO
                     IntPtr hImgSmall = Shell32.SHGetFileInfo(fullPath, 0, ref shellFileInfo, (uint)Marshal.SizeOf(shellFileInfo), (0x000000100 | 0x000000001));
                     if (hImgSmall != IntPtr.Zero)
                     {
-                        openFileButton.Image = System.Drawing.Icon.FromHandle(shellFileInfo.hIcon).ToBitmap();
+                        using (System.Drawing.Icon icon = System.Drawing.Icon.FromHandle(shellFileInfo.hIcon))
+                            openFileButton.Image = icon.ToBitmap();
+                        User32.DestroyIcon(shellFileInfo.hIcon);
                     }
                 }
             }

@@ -38,7 +38,8 @@ namespace MMO
         private BaseReferenceStation baseStation;
         private WebReferenceStationNetwork network;
         /// <summary>
-        /// Filled by the error handlers during a download, then shown and emptied by ReportErrors.
+        /// Filled by the error handlers during a download and by a failed search, then shown and
+        /// emptied by ReportErrors.
         /// </summary>
         private System.Collections.Generic.List<string> errorMessages =
             new List<string>();
@@ -281,12 +282,17 @@ namespace MMO
                     // did we find the server?
                     if (dataServer != null)
                     {
-                        // assign event handler so we can track progress
+                        // assign event handler so we can track progress; removed first, so a
+                        // server searched for several stations reports each query once
+                        dataServer.QueryingFile -=
+                            new WebRawDataQueryFileEventHandler(OnQueryingFile);
                         dataServer.QueryingFile +=
                             new WebRawDataQueryFileEventHandler(OnQueryingFile);
 
                         // Query errors are not handled here. A failed query simply adds no result
                         // for that service.
+                        dataServer.QueryingFileError -=
+                            new WebRawDataQueryFileEventHandler(OnQueryingFileError);
                         dataServer.QueryingFileError +=
                             new WebRawDataQueryFileEventHandler(OnQueryingFileError);
 
@@ -327,7 +333,9 @@ namespace MMO
                                 {
                                     // nothing to be gained by searching this
                                     // server any longer, we probably lost
-                                    // contact with the server temporally
+                                    // contact with the server temporally;
+                                    // the next search goes on with the next station
+                                    nextStationIndex++;
                                     return null;
                                 }
                                 // did we find the data?
@@ -377,14 +385,23 @@ namespace MMO
             // return a base reference station if we succeed with the download
 
             // assign event handler so we can track progress
+            station.Session.Server.DownloadingFile -=
+                new WebFileDownloadEventHandler(OnDownloadingFile);
             station.Session.Server.DownloadingFile +=
                 new WebFileDownloadEventHandler(OnDownloadingFile);
             // These handlers feed progress and collect errors into errorMessages while the worker
-            // thread runs.
+            // thread runs. Each is removed first, so another attempt on the same server does not
+            // add it twice.
+            station.Session.Server.DownloadingFileError -=
+                new WebFileDownloadEventHandler(OnDownloadingFileError);
             station.Session.Server.DownloadingFileError +=
                 new WebFileDownloadEventHandler(OnDownloadingFileError);
+            station.Session.Server.RenderingFile -=
+                new WebRawDataRenderFileEventHandler(OnRenderingFile);
             station.Session.Server.RenderingFile +=
                 new WebRawDataRenderFileEventHandler(OnRenderingFile);
+            station.Session.Server.RenderingFileError -=
+                new WebRawDataRenderFileEventHandler(OnRenderingFileError);
             station.Session.Server.RenderingFileError +=
                 new WebRawDataRenderFileEventHandler(OnRenderingFileError);
 
@@ -752,9 +769,12 @@ namespace MMO
             }
             catch (Exception ex)
             {
-                // After an exception, Result stays null, so nothing is displayed and the
-                // completion handler still decides whether to search again.
+                // After an exception, Result stays null, so nothing is displayed. The station is
+                // passed over (or, before the list was fetched, the search ends), the error is
+                // shown by the completion handler, which still decides whether to search again.
                 Trace.TraceError(ex.Message);
+                errorMessages.Add(ex.Message);
+                nextStationIndex++;
             }
         }
 
@@ -790,6 +810,7 @@ namespace MMO
             {
                 DisplaySearchResult(e.Result as WebRawDataStationCollection);
             }
+            ReportErrors();
 
             // Searches chain one after another here until a limit, the end of the list, or
             // cancellation stops them.

@@ -587,11 +587,17 @@ namespace MMO
         }
 
         /// <summary>
-        /// The search ends in EndSearch whether it finished or was cancelled.
+        /// The search ends in EndSearch whether it finished, failed or was cancelled; a failure is
+        /// shown.
         /// </summary>
         private void searchBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             SetStatus(StatusEnum.EndSearch);
+            if (e.Error != null)
+            {
+                errorMessages.Add(e.Error.Message);
+                ReportErrors();
+            }
         }
 
         private void downloadBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
@@ -650,6 +656,8 @@ namespace MMO
         private void downloadBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             SetStatus(StatusEnum.EndDownload);
+            if (e.Error != null)
+                errorMessages.Add(e.Error.Message);
             ReportErrors();
 
             if (manager.OutputFiles.Count > 0)

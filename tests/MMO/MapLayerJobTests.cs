@@ -292,6 +292,8 @@ namespace Tests.MMO
 			};
 			scale.SetValue(layer, ((UITypeEditor)scale.GetEditor(typeof(UITypeEditor))).EditValue(null, dropDown, layer.LayerScale));
 			dropDown.holder.Dispose();
+			// A typed scale between two entries of the list is taken to the smaller scale next to it.
+			Assert.Equal(5000, scale.Converter.ConvertFrom("1:7000"));
 
 			Assert.Equal(new[] { "0", "6", "1", "0", "6", "5000" }, File.ReadAllLines(Path.ChangeExtension(field, ".drw")));
 			ShapeLayer back = new ShapeLayer(field);
@@ -512,6 +514,116 @@ namespace Tests.MMO
 				Dialogs.Call(again, "CoordinateSystemForm_Load", null, EventArgs.Empty);
 				Assert.Equal(new[] { "USER", "NEW", "Site Grid" }, new[] { "m_CountriesList", "m_DatumsList", "m_GridsList" }.Select(f => Dialogs.Field<ComboBox>(again, f).Text));
 			}
+		}
+
+		/// <summary>New ▸ Transverse Mercator "Site Grid" with central meridian 12, then OK in both dialogs.</summary>
+		static Func<Form, bool> NewSiteGrid(Action<Form> atStart)
+		{
+			int step = 0;
+			return delegate(Form form)
+			{
+				if (form is CoordinateSystemForm && step == 0)
+				{
+					step = 1;
+					atStart(form);
+					Dialogs.Post(form, delegate { Dialogs.Call(form, "newButton_Click", null, EventArgs.Empty); });
+				}
+				else if (form is CoordinateSystemParamForm && step == 1)
+				{
+					step = 2;
+					ComboBox projection = Dialogs.Field<ComboBox>(form, "projectionComboBox");
+					projection.SelectedItem = "Transverse_Mercator";
+					Dialogs.Call(form, "projectionComboBox_SelectionChangeCommitted", projection, EventArgs.Empty);
+					Dialogs.Field<TextBoxX>(form, "systemNameTextBox").Text = "Site Grid";
+					Dialogs.Field<TextBoxX[]>(form, "paramTextBox")[1].Text = "12";
+					Dialogs.Post(form, delegate { Dialogs.Field<ButtonX>(form, "okButton").PerformClick(); });
+				}
+				else if (form is CoordinateSystemForm && step == 2)
+				{
+					Dialogs.Post(form, delegate { form.DialogResult = DialogResult.OK; });
+					return true;
+				}
+				return false;
+			};
+		}
+
+		[Fact]
+		public void NewSystemReplacesTheUserSystemOfItsNameAndKeepsTheOtherUserLines()
+		{
+			// The map's system is on no list, so the dialog appends it after the user systems.
+			Assert.True(MainForm.coordSystem.SetFromWKT(Csl(32).Replace("UTM/WGS 84/UTM zone 32N", "Local/WGS 84/Site")));
+			// A system named by its projection, the last of the known types, one of the new
+			// system's name and a blank line.
+			string userCsl = Path.Combine(root, "User.csl");
+			string ostn = Csl(32).Replace("UTM/WGS 84/UTM zone 32N", "UK/WGS 84").Replace("\"Transverse_Mercator\"", "\"Transverse_Mercator_OSTN02\"") + ";";
+			File.WriteAllLines(userCsl, new[] { ostn, Csl(32).Replace("UTM/WGS 84/UTM zone 32N", "USER/NEW/Site Grid") + ";", "" });
+			object[] countries = null;
+			Dialogs.Answer(NewSiteGrid(delegate(Form form) { countries = Dialogs.Field<ComboBox>(form, "m_CountriesList").Items.Cast<object>().ToArray(); }));
+
+			using (CoordinateSystemForm form = SystemForm(userCsl))
+				Assert.Equal(DialogResult.OK, form.ShowDialog());
+
+			Assert.Contains("UK", countries);
+			string[] lines = File.ReadAllLines(userCsl);
+			Assert.Equal(2, lines.Length);
+			Assert.Equal(ostn, lines[0]);
+			Assert.StartsWith("COMPD_CS[\"USER/NEW/Site Grid\",PROJCS[", lines[1]);
+			Assert.Contains("PARAMETER[\"central_meridian\",12]", lines[1]);
+			Assert.Equal(12.0, Parameter(MainForm.coordSystem, "central_meridian"));
+		}
+
+		[Fact]
+		public void NewSystemRefusedAsAGridIsTakenAsLatitudeLongitudeAndAFailedSaveIsReported()
+		{
+			// The folder of the user list is missing, so the new system cannot be saved there.
+			string userCsl = Path.Combine(root, "missing", "User.csl");
+			List<string> messages = new List<string>();
+			string semiMajorAxis = null;
+			int step = 0;
+			Dialogs.Answer(delegate(Form form)
+			{
+				if (Dialogs.MessageText(form) != null)
+				{
+					messages.Add(Dialogs.MessageText(form));
+					form.Close();
+				}
+				else if (form is CoordinateSystemForm && step == 0)
+				{
+					step = 1;
+					Dialogs.Post(form, delegate { Dialogs.Call(form, "newButton_Click", null, EventArgs.Empty); });
+				}
+				else if (form is CoordinateSystemParamForm && step < 3)
+				{
+					ComboBox projection = Dialogs.Field<ComboBox>(form, "projectionComboBox");
+					TextBoxX a = Dialogs.Field<TextBoxX>(form, "aTextBox");
+					// A grid on an ellipsoid without size is refused, then taken as latitude/longitude.
+					projection.SelectedIndex = step++ == 1 ? projection.Items.IndexOf("Transverse_Mercator") : 0;
+					Dialogs.Call(form, "projectionComboBox_SelectionChangeCommitted", projection, EventArgs.Empty);
+					if (step == 2)
+					{
+						Dialogs.Field<TextBoxX>(form, "systemNameTextBox").Text = "Site Grid";
+						semiMajorAxis = a.Text;
+						a.Text = "0";
+					}
+					else
+						a.Text = semiMajorAxis;
+					Dialogs.Post(form, delegate { Dialogs.Field<ButtonX>(form, "okButton").PerformClick(); });
+				}
+				else if (form is CoordinateSystemForm && step == 3)
+				{
+					Dialogs.Post(form, delegate { form.DialogResult = DialogResult.OK; });
+					return true;
+				}
+				return false;
+			});
+
+			using (CoordinateSystemForm form = SystemForm(userCsl))
+				Assert.Equal(DialogResult.OK, form.ShowDialog());
+
+			Assert.Equal(2, messages.Count);
+			Assert.Equal(global::MMO.Properties.Resources.InvalidParameters, messages[0]);
+			Assert.Contains("missing", messages[1]);
+			Assert.True(MainForm.coordSystem.IsLatLon());
 		}
 	}
 }
