@@ -516,16 +516,25 @@ namespace Tests.MMO
 			}
 		}
 
-		/// <summary>New ▸ Transverse Mercator "Site Grid" with central meridian 12, then OK in both dialogs.</summary>
-		static Func<Form, bool> NewSiteGrid(Action<Form> atStart)
+		[Fact]
+		public void NewSystemReplacesTheUserSystemOfItsNameAndKeepsTheOtherUserLines()
 		{
+			// The map's system is on no list, so the dialog appends it after the user systems.
+			Assert.True(MainForm.coordSystem.SetFromWKT(Csl(32).Replace("UTM/WGS 84/UTM zone 32N", "Local/WGS 84/Site")));
+			// A system named by its projection, the last of the known types, one of the new
+			// system's name and a blank line.
+			string userCsl = Path.Combine(root, "User.csl");
+			string ostn = Csl(32).Replace("UTM/WGS 84/UTM zone 32N", "UK/WGS 84").Replace("\"Transverse_Mercator\"", "\"Transverse_Mercator_OSTN02\"") + ";";
+			File.WriteAllLines(userCsl, new[] { ostn, Csl(32).Replace("UTM/WGS 84/UTM zone 32N", "USER/NEW/Site Grid") + ";", "" });
+			object[] countries = null;
 			int step = 0;
-			return delegate(Form form)
+			// New ▸ Transverse Mercator "Site Grid" with central meridian 12, then OK in both dialogs.
+			Dialogs.Answer(delegate(Form form)
 			{
 				if (form is CoordinateSystemForm && step == 0)
 				{
 					step = 1;
-					atStart(form);
+					countries = Dialogs.Field<ComboBox>(form, "m_CountriesList").Items.Cast<object>().ToArray();
 					Dialogs.Post(form, delegate { Dialogs.Call(form, "newButton_Click", null, EventArgs.Empty); });
 				}
 				else if (form is CoordinateSystemParamForm && step == 1)
@@ -544,21 +553,7 @@ namespace Tests.MMO
 					return true;
 				}
 				return false;
-			};
-		}
-
-		[Fact]
-		public void NewSystemReplacesTheUserSystemOfItsNameAndKeepsTheOtherUserLines()
-		{
-			// The map's system is on no list, so the dialog appends it after the user systems.
-			Assert.True(MainForm.coordSystem.SetFromWKT(Csl(32).Replace("UTM/WGS 84/UTM zone 32N", "Local/WGS 84/Site")));
-			// A system named by its projection, the last of the known types, one of the new
-			// system's name and a blank line.
-			string userCsl = Path.Combine(root, "User.csl");
-			string ostn = Csl(32).Replace("UTM/WGS 84/UTM zone 32N", "UK/WGS 84").Replace("\"Transverse_Mercator\"", "\"Transverse_Mercator_OSTN02\"") + ";";
-			File.WriteAllLines(userCsl, new[] { ostn, Csl(32).Replace("UTM/WGS 84/UTM zone 32N", "USER/NEW/Site Grid") + ";", "" });
-			object[] countries = null;
-			Dialogs.Answer(NewSiteGrid(delegate(Form form) { countries = Dialogs.Field<ComboBox>(form, "m_CountriesList").Items.Cast<object>().ToArray(); }));
+			});
 
 			using (CoordinateSystemForm form = SystemForm(userCsl))
 				Assert.Equal(DialogResult.OK, form.ShowDialog());
