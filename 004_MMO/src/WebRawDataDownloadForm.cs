@@ -1006,6 +1006,19 @@ namespace MMO
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                // The servers outlive the form, so its handlers are removed from each of them.
+                foreach (WebRawDataServer server in network.Servers)
+                {
+                    server.QueryingFile -= OnQueryingFile;
+                    server.QueryingFileError -= OnQueryingFileError;
+                    server.DownloadingFile -= OnDownloadingFile;
+                    server.DownloadingFileError -= OnDownloadingFileError;
+                    server.RenderingFile -= OnRenderingFile;
+                    server.RenderingFileError -= OnRenderingFileError;
+                }
+            }
             base.Dispose(disposing);
         }
 
