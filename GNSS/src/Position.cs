@@ -32,7 +32,7 @@ namespace GNSS
 			double dy = other.y - y;
 			double dz = other.z - z;
 
-			return (double)Math.Sqrt(dx*dx + dy*dy + dz*dz);
+			return Math.Sqrt(dx*dx + dy*dy + dz*dz);
 		}
 
 	}
