@@ -112,7 +112,6 @@ namespace GeoDataConverter
         public override void Parse()
         {
             int index;
-            string row;
             ProMarkCsvFields fields;
 
             if (!got)
@@ -125,9 +124,7 @@ namespace GeoDataConverter
                 if (Cancelled)
                     return;
 
-                row = Rows[i];
-
-                fields = new ProMarkCsvFields(row);
+                fields = new ProMarkCsvFields(Rows[i]);
                 if (fields.GotFields)
                 {
                     // Progress is only reported for rows that parsed, and the loop never reports
@@ -285,7 +282,6 @@ namespace GeoDataConverter
             string [] fields;
             double tmpDouble, tmpDouble1, tmpDouble2, tmpDouble3, tmpDouble4, tmpDouble5;
             int tmpInt;
-            string tmpStatus;
             double tmpHrms, tmpVrms;
             int year, month, day, hour, minute, second, millisecond;
             double tmpAntennaHeight, tmpAntennaSlant, tmpOffsetDistance, tmpOffsetBearing;
@@ -373,8 +369,7 @@ namespace GeoDataConverter
                 {
                     pdop = tmpDouble;
                 }
-                tmpStatus = fields[13];
-                switch (tmpStatus)
+                switch (fields[13])
                 {
                     case "DGPS":
                         status = KnownStatusEnum.DGPS;
