@@ -264,7 +264,7 @@ namespace GeoDataConverter
         public double? AntennaHeight { get { return antennaHeight; } }
         public double? AntennaSlant { get { return antennaSlant; } }
         public double? OffsetDistance { get { return offsetDistance; } }
-        public double? OffsetoffsetBearing { get { return offsetBearing; } }
+        public double? OffsetBearing { get { return offsetBearing; } }
 
         public ProMarkCsvFields(string row)
         {
@@ -280,7 +280,7 @@ namespace GeoDataConverter
         protected bool GetFields(string row)
         {
             string [] fields;
-            double tmpDouble, tmpDouble1, tmpDouble2, tmpDouble3, tmpDouble4, tmpDouble5;
+            double tmpDouble, tmpY, tmpZ, tmpDeltaX, tmpDeltaY, tmpDeltaZ;
             int tmpInt;
             double tmpHrms, tmpVrms;
             int year, month, day, hour, minute, second, millisecond;
@@ -306,15 +306,15 @@ namespace GeoDataConverter
                     double.TryParse(fields[3],
                                     NumberStyles.Any,
                                     CultureInfo.InvariantCulture,
-                                    out tmpDouble1) &&
+                                    out tmpY) &&
                     double.TryParse(fields[4],
                                     NumberStyles.Any,
                                     CultureInfo.InvariantCulture,
-                                    out tmpDouble2))
+                                    out tmpZ))
                 {
                     x = tmpDouble;
-                    y = tmpDouble1;
-                    z = tmpDouble2;
+                    y = tmpY;
+                    z = tmpZ;
                 }
                 else
                 {
@@ -336,23 +336,23 @@ namespace GeoDataConverter
                 if (double.TryParse(fields[8],
                                     NumberStyles.Any,
                                     CultureInfo.InvariantCulture,
-                                    out tmpDouble3))
+                                    out tmpDeltaX))
                 {
-                    deltaX = tmpDouble3;
+                    deltaX = tmpDeltaX;
                 }
                 if (double.TryParse(fields[9],
                                     NumberStyles.Any,
                                     CultureInfo.InvariantCulture,
-                                    out tmpDouble4))
+                                    out tmpDeltaY))
                 {
-                    deltaY = tmpDouble4;
+                    deltaY = tmpDeltaY;
                 }
                 if (double.TryParse(fields[10],
                                     NumberStyles.Any,
                                     CultureInfo.InvariantCulture,
-                                    out tmpDouble5))
+                                    out tmpDeltaZ))
                 {
-                    deltaZ = tmpDouble5;
+                    deltaZ = tmpDeltaZ;
                 }
 
                 if (int.TryParse(fields[11],
