@@ -675,8 +675,8 @@ namespace GeoDataConverter
             {
                 if (!String.IsNullOrEmpty(folder))
                 {
-                    string[] pathSeparator = folder.Split(new Char[] { '/', '\\' });
-                    foreach (string directory in pathSeparator)
+                    string[] directories = folder.Split(new Char[] { '/', '\\' });
+                    foreach (string directory in directories)
                     {
                         if (!String.IsNullOrEmpty(directory))
                         {
@@ -986,19 +986,19 @@ namespace GeoDataConverter
             int integral = (int)Math.Truncate(ylocal);
             // The fractional part of a degree times 60 gives minutes; the sign is carried
             // separately by the hemisphere letter, which is why Abs is taken first.
-            double a = (ylocal - integral) * 60;
+            double minutes = (ylocal - integral) * 60;
             buffer.Append(integral.ToString("00"));
-            buffer.Append(a.ToString("00.000000", CultureInfo.InvariantCulture));
+            buffer.Append(minutes.ToString("00.000000", CultureInfo.InvariantCulture));
             buffer.Append(',');
             buffer.Append((point.Geometry.Y > 0) ? "N," : "S,");
 
             double xlocal = Math.Round(Math.Abs(point.Geometry.X) * 60000000) / 60000000;
             integral = (int)Math.Truncate(xlocal);
-            a = (xlocal - integral) * 60;
+            minutes = (xlocal - integral) * 60;
             // Longitude uses three degree digits where latitude uses two, so both fields keep a
             // fixed width.
             buffer.Append(integral.ToString("000"));
-            buffer.Append(a.ToString("00.000000", CultureInfo.InvariantCulture));
+            buffer.Append(minutes.ToString("00.000000", CultureInfo.InvariantCulture));
             buffer.Append(',');
             buffer.Append((point.Geometry.X > 0) ? "E," : "W,");
 
