@@ -17,8 +17,7 @@ namespace GppProxy
 			ptr = IntPtr.Zero;
 			// ptr was just set to zero, so this Free call releases nothing.
 			Free();
-			IntPtr intptr = Marshal.StringToCoTaskMemAnsi(str);
-			ptr = intptr;
+			ptr = Marshal.StringToCoTaskMemAnsi(str);
 		}
 
 		public StringToAnsiPtr()
@@ -45,8 +44,7 @@ namespace GppProxy
 		{
 			// Frees any earlier buffer before allocating, so repeated calls do not leak.
 			Free();
-			IntPtr intptr = Marshal.StringToCoTaskMemAnsi(str);
-			ptr = intptr;
+			ptr = Marshal.StringToCoTaskMemAnsi(str);
 		}
 
 		public void Free()
@@ -60,7 +58,7 @@ namespace GppProxy
 
 		unsafe public static implicit operator sbyte*(StringToAnsiPtr source)
 		{
-			return (sbyte*)((IntPtr)source.ptr).ToPointer();
+			return (sbyte*)source.ptr.ToPointer();
 		}
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
@@ -98,16 +96,16 @@ namespace GppProxy
 			// leak.
 			GpsTime* ptr = (GpsTime*)NativeMethods.New(16u);
 			bool constructed = false;
-			GpsTime* ptr3;
+			GpsTime* newTime;
 			try
 			{
 				if (ptr != null)
 				{
-					ptr3 = NativeMethods.GpsTimeCtor(ptr, wn, sec);
+					newTime = NativeMethods.GpsTimeCtor(ptr, wn, sec);
 				}
 				else
 				{
-					ptr3 = null;
+					newTime = null;
 				}
 				// Set only after the constructor call has returned, so the finally block frees the
 				// memory only when construction failed.
@@ -122,23 +120,23 @@ namespace GppProxy
 			}
 			// If the allocation returned null, the wrapper holds null and every later call passes
 			// null to the native code.
-			time = ptr3;
+			time = newTime;
 		}
 
 		public unsafe MGpsTime()
 		{
 			GpsTime* ptr = (GpsTime*)NativeMethods.New(16u);
 			bool constructed = false;
-			GpsTime* ptr3;
+			GpsTime* newTime;
 			try
 			{
 				if (ptr != null)
 				{
-					ptr3 = NativeMethods.GpsTimeCtor(ptr);
+					newTime = NativeMethods.GpsTimeCtor(ptr);
 				}
 				else
 				{
-					ptr3 = null;
+					newTime = null;
 				}
 				constructed = true;
 			}
@@ -149,7 +147,7 @@ namespace GppProxy
 					NativeMethods.Delete(ptr);
 				}
 			}
-			time = ptr3;
+			time = newTime;
 		}
 
 		~MGpsTime()
@@ -253,17 +251,16 @@ namespace GppProxy
 			// must not be null or disposed.
 			DGPSAntInfo* ptr = (DGPSAntInfo*)NativeMethods.New(248u);
 			bool constructed = false;
-			DGPSAntInfo* ptr3;
+			DGPSAntInfo* newAntInfo;
 			try
 			{
 				if (ptr != null)
 				{
-					DGPSAntInfo* pai = ai.antInfo;
-					ptr3 = NativeMethods.AntInfoCtor(ptr, pai);
+					newAntInfo = NativeMethods.AntInfoCtor(ptr, ai.antInfo);
 				}
 				else
 				{
-					ptr3 = null;
+					newAntInfo = null;
 				}
 				constructed = true;
 			}
@@ -274,23 +271,23 @@ namespace GppProxy
 					NativeMethods.Delete(ptr);
 				}
 			}
-			antInfo = ptr3;
+			antInfo = newAntInfo;
 		}
 
 		public unsafe MDGPSAntInfo()
 		{
 			DGPSAntInfo* ptr = (DGPSAntInfo*)NativeMethods.New(248u);
 			bool constructed = false;
-			DGPSAntInfo* ptr3;
+			DGPSAntInfo* newAntInfo;
 			try
 			{
 				if (ptr != null)
 				{
-					ptr3 = NativeMethods.AntInfoCtor(ptr);
+					newAntInfo = NativeMethods.AntInfoCtor(ptr);
 				}
 				else
 				{
-					ptr3 = null;
+					newAntInfo = null;
 				}
 				constructed = true;
 			}
@@ -301,7 +298,7 @@ namespace GppProxy
 					NativeMethods.Delete(ptr);
 				}
 			}
-			antInfo = ptr3;
+			antInfo = newAntInfo;
 		}
 
 		~MDGPSAntInfo()
@@ -369,8 +366,7 @@ namespace GppProxy
 		{
 			// The native string is copied into a managed string, and the native buffer stays owned
 			// by antInfo.
-			IntPtr ptr = new IntPtr(NativeMethods.AntInfoGetAntModel(antInfo));
-			return Marshal.PtrToStringAnsi(ptr);
+			return Marshal.PtrToStringAnsi((IntPtr)NativeMethods.AntInfoGetAntModel(antInfo));
 		}
 
 		public unsafe double GetRadius()
@@ -458,7 +454,7 @@ namespace GppProxy
 		public bool op_Equality(MObservationCode moc)
 		{
 			// Equality holds only when both characters match.
-			return (byte)((n == moc.n && a == moc.a) ? 1u : 0u) != 0;
+			return n == moc.n && a == moc.a;
 		}
 	}
 
@@ -610,21 +606,21 @@ namespace GppProxy
 		public unsafe bool IsRangeQuestionable()
 		{
 			// Bit 3 of the warning byte.
-			return (byte)((*((byte*)gpsMeasData + 58) >> 3) & 1) != 0;
+			return ((*((byte*)gpsMeasData + 58) >> 3) & 1) != 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsRangeUnstable()
 		{
 			// Bit 4 of the warning byte.
-			return (byte)((*((byte*)gpsMeasData + 58) >> 4) & 1) != 0;
+			return ((*((byte*)gpsMeasData + 58) >> 4) & 1) != 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsPhaseQuestionable()
 		{
 			// Bit 2 of the warning byte.
-			return (byte)((*((byte*)gpsMeasData + 58) >> 2) & 1) != 0;
+			return ((*((byte*)gpsMeasData + 58) >> 2) & 1) != 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -632,14 +628,14 @@ namespace GppProxy
 		{
 			// The top bit (bit 7) of the warning byte. Shifting a byte right by 7 leaves only that
 			// bit, so no mask is needed.
-			return (byte)(*((byte*)gpsMeasData + 58) >> 7) != 0;
+			return (*((byte*)gpsMeasData + 58) >> 7) != 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsCycleSlip()
 		{
 			// Bit 6 of the warning byte.
-			return (byte)((*((byte*)gpsMeasData + 58) >> 6) & 1) != 0;
+			return ((*((byte*)gpsMeasData + 58) >> 6) & 1) != 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -681,17 +677,17 @@ namespace GppProxy
 		{
 			GpsSatData* ptr = (GpsSatData*)NativeMethods.New(1496u);
 			bool constructed = false;
-			GpsSatData* ptr5;
+			GpsSatData* newSatData;
 			try
 			{
 				if (ptr != null)
 				{
 					*(int*)ptr = 6;
-					ptr5 = ptr;
+					newSatData = ptr;
 				}
 				else
 				{
-					ptr5 = null;
+					newSatData = null;
 				}
 				constructed = true;
 			}
@@ -702,7 +698,7 @@ namespace GppProxy
 					NativeMethods.Delete(ptr);
 				}
 			}
-			satData = ptr5;
+			satData = newSatData;
 		}
 
 		internal unsafe MGpsSatData(GpsSatData* satData)
@@ -851,10 +847,10 @@ namespace GppProxy
 			{
 				// Slots are 72-byte records that start at offset 128 of the satellite block.
 				// Example: slot 2 starts at 128 + 2 * 72 = 272.
-				GpsMeasData* ptr3 = (GpsMeasData*)((byte*)ptr + i * 72 + 128);
-				if (ptr3 != null)
+				GpsMeasData* slot = (GpsMeasData*)((byte*)ptr + i * 72 + 128);
+				if (slot != null)
 				{
-					return new MGpsMeasData(ptr3);
+					return new MGpsMeasData(slot);
 				}
 			}
 			return null;
@@ -887,8 +883,7 @@ namespace GppProxy
 			GpsMeasData* ptr = NativeMethods.SatDataGetMeasData(satData, type);
 			if (ptr != null)
 			{
-				double num = *(double*)((byte*)ptr + 8);
-				result = (byte)((num != 0.0) ? 1 : 0);
+				result = (byte)((*(double*)((byte*)ptr + 8) != 0.0) ? 1 : 0);
 			}
 			else
 			{
@@ -904,8 +899,7 @@ namespace GppProxy
 			GpsMeasData* ptr = NativeMethods.SatDataGetMeasData(satData, type);
 			if (ptr != null)
 			{
-				double num = *(double*)((byte*)ptr + 16);
-				result = (byte)((num != 0.0) ? 1 : 0);
+				result = (byte)((*(double*)((byte*)ptr + 16) != 0.0) ? 1 : 0);
 			}
 			else
 			{
@@ -971,8 +965,8 @@ namespace GppProxy
 			GpsRawData* ptr = (GpsRawData*)NativeMethods.New(54160u);
 			bool constructed = false;
 			int num;
-			byte* ptr2;
-			GpsRawData* ptr5;
+			byte* satBlock;
+			GpsRawData* newRawData;
 			try
 			{
 				if (ptr != null)
@@ -980,22 +974,22 @@ namespace GppProxy
 					// The receiver time occupies the start of the raw block, which is why rcvTime
 					// casts rawData itself to GpsTime*.
 					NativeMethods.GpsTimeCtor((GpsTime*)ptr);
-					ptr2 = (byte*)ptr + 304;
+					satBlock = (byte*)ptr + 304;
 					// The counter runs from 35 down to 0 inclusive, so 36 satellite blocks get
 					// initialised, each 1496 bytes apart starting at offset 304.
 					num = 35;
 					do
 					{
-						*(int*)ptr2 = 6;
-						ptr2 += 1496;
+						*(int*)satBlock = 6;
+						satBlock += 1496;
 						num--;
 					}
 					while (num >= 0);
-					ptr5 = ptr;
+					newRawData = ptr;
 				}
 				else
 				{
-					ptr5 = null;
+					newRawData = null;
 				}
 				constructed = true;
 			}
@@ -1006,7 +1000,7 @@ namespace GppProxy
 					NativeMethods.Delete(ptr);
 				}
 			}
-			rawData = ptr5;
+			rawData = newRawData;
 		}
 
 		~MGpsRawData()
