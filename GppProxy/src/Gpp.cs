@@ -246,27 +246,27 @@ namespace GppProxy
         /// </summary>
         public static unsafe int MCheckBfile(string path)
         {
-            return Module1.CheckBfile((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckBfile((sbyte*)new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckObsFileExt(string path)
         {
-            return Module1.CheckObsFileExt((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckObsFileExt((sbyte*)new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckQuarkfile(string path)
         {
-            return Module1.CheckQuarkfile((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckQuarkfile((sbyte*)new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckSirffile(string path)
         {
-            return Module1.CheckSirffile((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckSirffile((sbyte*)new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckPromarkfile(string path)
         {
-            return Module1.CheckPromarkfile((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckPromarkfile((sbyte*)new StringToAnsiPtr(path));
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace GppProxy
 
             // A native return of 0 is recorded as completion code 1, and any other value as 0.
             // This is the inverse of Start, where 0 from InitBfiles means success.
-            if (Module1.DGPSPreProcThreadProc((void*)preProc.GetWrappedObject()) == 0)
+            if (GppEngine.DGPSPreProcThreadProc((void*)preProc.GetWrappedObject()) == 0)
             {
                 result = 1;
             }
@@ -302,7 +302,7 @@ namespace GppProxy
             int result;
             MDGPSProcess process = (MDGPSProcess)param;
 
-            if (Module1.DGPSProcessThreadProc((void*)process.GetWrappedObject()) == 0)
+            if (GppEngine.DGPSProcessThreadProc((void*)process.GetWrappedObject()) == 0)
             {
                 result = 1;
             }
@@ -320,7 +320,7 @@ namespace GppProxy
         public static unsafe void MFormatConverterThreadProc(object param)
         {
             MGeneralFormatConverter converter = (MGeneralFormatConverter)param;
-            converter.SetCompletCode(Module1.FormatConverterThreadProc((void*)converter.GetWrappedObject()) == 0 ? 1 : 0);
+            converter.SetCompletCode(GppEngine.FormatConverterThreadProc((void*)converter.GetWrappedObject()) == 0 ? 1 : 0);
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace GppProxy
         {
             using (StringToAnsiPtr name = new StringToAnsiPtr(fileName))
             {
-                return Marshal.PtrToStringAnsi((IntPtr)Module1.GetSiRFTemplate(name));
+                return Marshal.PtrToStringAnsi((IntPtr)GppEngine.GetSiRFTemplate(name));
             }
         }
 

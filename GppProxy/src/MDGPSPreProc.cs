@@ -29,7 +29,7 @@ namespace GppProxy
 
         public unsafe MDGPSPreProc()
         {
-            preProc = (DGPSPreProc*)Module1.GppCreateObject(9);
+            preProc = (DGPSPreProc*)GppEngine.GppCreateObject(9);
             completCode = -1;
         }
 
@@ -38,7 +38,7 @@ namespace GppProxy
             DGPSPreProc* proc = preProc;
             if (proc != null)
             {
-                Module1.GppDeleteObject(9, (void*)proc);
+                GppEngine.GppDeleteObject(9, (void*)proc);
                 preProc = null;
             }
         }
@@ -48,7 +48,7 @@ namespace GppProxy
             DGPSPreProc* proc = preProc;
             if (proc != null)
             {
-                Module1.GppDeleteObject(9, (void*)proc);
+                GppEngine.GppDeleteObject(9, (void*)proc);
                 preProc = null;
             }
         }
@@ -63,7 +63,7 @@ namespace GppProxy
         /// </summary>
         public unsafe int InitBfiles()
         {
-            return Module1.DGPSPreProcInitBfiles(preProc);
+            return GppEngine.DGPSPreProcInitBfiles(preProc);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -93,7 +93,7 @@ namespace GppProxy
                 DGPSPreProc* proc = preProc;
                 if (proc != null)
                 {
-                    Module1.GppDeleteObject(9, (void*)proc);
+                    GppEngine.GppDeleteObject(9, (void*)proc);
                     preProc = null;
                 }
             }

@@ -24,7 +24,7 @@ namespace GppProxy
 
         public unsafe MDGPSProcess()
         {
-            process = (DGPSProcess*)Module1.GppCreateObject(7);
+            process = (DGPSProcess*)GppEngine.GppCreateObject(7);
             completCode = -1;
         }
 
@@ -54,7 +54,7 @@ namespace GppProxy
             DGPSProcess* proc = process;
             if (proc != null)
             {
-                Module1.GppDeleteObject(7, (void*)proc);
+                GppEngine.GppDeleteObject(7, (void*)proc);
                 process = null;
             }
         }

@@ -26,7 +26,7 @@ namespace GppProxy
 
         public unsafe MGeneralFormatConverter()
         {
-            converter = (GeneralFormatConverter*)Module1.GppCreateObject(10);
+            converter = (GeneralFormatConverter*)GppEngine.GppCreateObject(10);
             completCode = -1;
         }
 
@@ -105,7 +105,7 @@ namespace GppProxy
             GeneralFormatConverter* conv = converter;
             if (conv != null)
             {
-                Module1.GppDeleteObject(10, (void*)conv);
+                GppEngine.GppDeleteObject(10, (void*)conv);
                 converter = null;
             }
         }
@@ -115,7 +115,7 @@ namespace GppProxy
             GeneralFormatConverter* conv = converter;
             if (conv != null)
             {
-                Module1.GppDeleteObject(10, (void*)conv);
+                GppEngine.GppDeleteObject(10, (void*)conv);
                 converter = null;
             }
         }
@@ -138,7 +138,7 @@ namespace GppProxy
                 GeneralFormatConverter* conv = converter;
                 if (conv != null)
                 {
-                    Module1.GppDeleteObject(10, (void*)conv);
+                    GppEngine.GppDeleteObject(10, (void*)conv);
                     converter = null;
                 }
             }

@@ -16,7 +16,7 @@ namespace GppProxy
         {
             gppType = (int)type;
             // The type code is kept in gppType because deletion must pass the same code back.
-            rawFile = (GpsRawFile*)Module1.GppCreateObject((int)type);
+            rawFile = (GpsRawFile*)GppEngine.GppCreateObject((int)type);
 
         }
 
@@ -91,7 +91,7 @@ namespace GppProxy
             GpsRawFile* file = rawFile;
             if (file != null)
             {
-                Module1.GppDeleteObject(gppType, (void*)file);
+                GppEngine.GppDeleteObject(gppType, (void*)file);
                 rawFile = null;
             }
         }
@@ -101,7 +101,7 @@ namespace GppProxy
             GpsRawFile* file = rawFile;
             if (file != null)
             {
-                Module1.GppDeleteObject(gppType, (void*)file);
+                GppEngine.GppDeleteObject(gppType, (void*)file);
                 rawFile = null;
             }
         }
@@ -113,7 +113,7 @@ namespace GppProxy
                 GpsRawFile* file = rawFile;
                 if (file != null)
                 {
-                    Module1.GppDeleteObject(gppType, file);
+                    GppEngine.GppDeleteObject(gppType, file);
                     rawFile = null;
                 }
             }

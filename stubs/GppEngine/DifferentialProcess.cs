@@ -296,12 +296,12 @@ namespace GppProxy
 	{
 		public static void DGPSProcessSetProgramPath(DGPSProcess* process, sbyte* path)
 		{
-			Module1.Get<DifferentialProcess>(process).ProgramPath = Module1.Text(path);
+			GppEngine.Get<DifferentialProcess>(process).ProgramPath = GppEngine.Text(path);
 		}
 
 		public static void DGPSProcessSetRawFilePath(DGPSProcess* process, int receiver, sbyte* path)
 		{
-			Module1.Get<DifferentialProcess>(process).RawFiles[receiver] = Module1.Text(path);
+			GppEngine.Get<DifferentialProcess>(process).RawFiles[receiver] = GppEngine.Text(path);
 		}
 
 		/// <summary>A static rover is processed in static mode, a moving one epoch by epoch; the
@@ -309,7 +309,7 @@ namespace GppProxy
 		/// Antenna heights are not applied (the program gives 0).</summary>
 		public static void DGPSProcessSetObsInfo(DGPSProcess* process, int receiver, int week, double secOfWeek, bool isMoving, int siteId, double antHeight)
 		{
-			DifferentialProcess proc = Module1.Get<DifferentialProcess>(process);
+			DifferentialProcess proc = GppEngine.Get<DifferentialProcess>(process);
 			if (receiver == 1)
 			{
 				proc.RoverMoving = isMoving;
@@ -322,33 +322,33 @@ namespace GppProxy
 
 		public static void DGPSProcessSetBaseSiteCoord(DGPSProcess* process, double x, double y, double z)
 		{
-			Module1.Get<DifferentialProcess>(process).BaseCoord = new double[] { x, y, z };
+			GppEngine.Get<DifferentialProcess>(process).BaseCoord = new double[] { x, y, z };
 		}
 
 		public static void DGPSProcessSetKnownSiteCoord(DGPSProcess* process, int site, double x, double y, double z)
 		{
-			Module1.Get<DifferentialProcess>(process).KnownCoord[site] = new double[] { x, y, z };
+			GppEngine.Get<DifferentialProcess>(process).KnownCoord[site] = new double[] { x, y, z };
 		}
 
 		public static void DGPSProcessSetStartTime(DGPSProcess* process, int week, double secOfWeek)
 		{
-			Module1.Get<DifferentialProcess>(process).Start = week * 604800.0 + secOfWeek;
+			GppEngine.Get<DifferentialProcess>(process).Start = week * 604800.0 + secOfWeek;
 		}
 
 		public static void DGPSProcessSetStopTime(DGPSProcess* process, int week, double secOfWeek)
 		{
-			Module1.Get<DifferentialProcess>(process).Stop = week * 604800.0 + secOfWeek;
+			GppEngine.Get<DifferentialProcess>(process).Stop = week * 604800.0 + secOfWeek;
 		}
 
 		public static int DGPSProcessGetStatus(DGPSProcess* process)
 		{
-			return Module1.Get<DifferentialProcess>(process).Status;
+			return GppEngine.Get<DifferentialProcess>(process).Status;
 		}
 
 		/// <summary>The next solution, in memory that stays valid until the next call, or null.</summary>
 		public static DGPSSolution* DGPSProcessGetSolution(DGPSProcess* process)
 		{
-			DifferentialProcess proc = Module1.Get<DifferentialProcess>(process);
+			DifferentialProcess proc = GppEngine.Get<DifferentialProcess>(process);
 			if (proc.NextSolution >= proc.Solutions.Count)
 			{
 				return null;

@@ -20,7 +20,7 @@ namespace GppProxy
 
 		public bool Run()
 		{
-			if (FromType != Module1.RinexData || ToType != Module1.QuarkData || Inputs.Count == 0)
+			if (FromType != GppEngine.RinexData || ToType != GppEngine.QuarkData || Inputs.Count == 0)
 			{
 				return false;
 			}
@@ -59,41 +59,41 @@ namespace GppProxy
 	{
 		public static void ConverterSetFromFileType(GeneralFormatConverter* converter, int type)
 		{
-			Module1.Get<FormatConverter>(converter).FromType = type;
+			GppEngine.Get<FormatConverter>(converter).FromType = type;
 		}
 
 		public static void ConverterSetToFileType(GeneralFormatConverter* converter, int type)
 		{
-			Module1.Get<FormatConverter>(converter).ToType = type;
+			GppEngine.Get<FormatConverter>(converter).ToType = type;
 		}
 
 		/// <summary>An empty or null output lets the converter name it.</summary>
 		public static void ConverterAddInputOutput(GeneralFormatConverter* converter, sbyte* input, sbyte* output)
 		{
-			FormatConverter conv = Module1.Get<FormatConverter>(converter);
-			conv.Inputs.Add(Module1.Text(input));
-			conv.Outputs.Add(Module1.Text(output));
+			FormatConverter conv = GppEngine.Get<FormatConverter>(converter);
+			conv.Inputs.Add(GppEngine.Text(input));
+			conv.Outputs.Add(GppEngine.Text(output));
 		}
 
 		public static void ConverterSetUseSystem(GeneralFormatConverter* converter, sbyte system, bool use)
 		{
-			Module1.Get<FormatConverter>(converter).UseSystem[(char)system] = use;
+			GppEngine.Get<FormatConverter>(converter).UseSystem[(char)system] = use;
 		}
 
 		public static double ConverterGetTotalProgress(GeneralFormatConverter* converter)
 		{
-			return Module1.Get<FormatConverter>(converter).Progress;
+			return GppEngine.Get<FormatConverter>(converter).Progress;
 		}
 
 		public static sbyte* ConverterGetInput(GeneralFormatConverter* converter, int index)
 		{
-			FormatConverter conv = Module1.Get<FormatConverter>(converter);
+			FormatConverter conv = GppEngine.Get<FormatConverter>(converter);
 			return conv.Ansi(conv.Inputs[index]);
 		}
 
 		public static sbyte* ConverterGetOutput(GeneralFormatConverter* converter, int index)
 		{
-			FormatConverter conv = Module1.Get<FormatConverter>(converter);
+			FormatConverter conv = GppEngine.Get<FormatConverter>(converter);
 			return conv.Ansi(conv.Outputs[index]);
 		}
 	}

@@ -84,7 +84,7 @@ namespace GppProxy
 	}
 
 	// Opaque to the wrappers. The objects GppCreateObject makes (raw file, converter, process,
-	// pre-processor) are handles of the classes in Module1.cs, RawFile.cs, FormatConverter.cs and
+	// pre-processor) are handles of the classes in GppEngine.cs, RawFile.cs, FormatConverter.cs and
 	// DifferentialProcess.cs, never read through.
 	internal struct GpsRawFile
 	{

@@ -196,34 +196,34 @@ namespace GppProxy
 	{
 		public static void RawFileSetFileName(GpsRawFile* rawFile, int type, sbyte* fileName)
 		{
-			RawFile file = Module1.Get<RawFile>(rawFile);
+			RawFile file = GppEngine.Get<RawFile>(rawFile);
 			file.FileType = type;
-			file.FileName = Module1.Text(fileName);
+			file.FileName = GppEngine.Text(fileName);
 		}
 
 		public static bool RawFileOpen(GpsRawFile* rawFile)
 		{
-			return Module1.Get<RawFile>(rawFile).Open();
+			return GppEngine.Get<RawFile>(rawFile).Open();
 		}
 
 		public static GpsTime* RawFileBegTime(GpsRawFile* rawFile)
 		{
-			return Module1.Get<RawFile>(rawFile).Times;
+			return GppEngine.Get<RawFile>(rawFile).Times;
 		}
 
 		public static GpsTime* RawFileEndTime(GpsRawFile* rawFile)
 		{
-			return Module1.Get<RawFile>(rawFile).Times + 1;
+			return GppEngine.Get<RawFile>(rawFile).Times + 1;
 		}
 
 		public static bool RawFileIsDualFreq(GpsRawFile* rawFile)
 		{
-			return Module1.Get<RawFile>(rawFile).DualFreq;
+			return GppEngine.Get<RawFile>(rawFile).DualFreq;
 		}
 
 		public static GpsDescriptorRecords* RawFileHeader(GpsRawFile* rawFile)
 		{
-			return Module1.Get<RawFile>(rawFile).Header;
+			return GppEngine.Get<RawFile>(rawFile).Header;
 		}
 
 		/// <summary>Open reads the file in one pass and closes it, so nothing stays open.</summary>

@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace GppProxy
 {
-	internal static unsafe class Module1
+	internal static unsafe class GppEngine
 	{
 		// MGPP_OBJECT_TYPE and MRawDataType values.
 		public const int RawFileLast = 4, DifProc = 7, PreProc = 9, FormatConvertor = 10;
