@@ -246,27 +246,27 @@ namespace GppProxy
         /// </summary>
         public static unsafe int MCheckBfile(string path)
         {
-            return GppEngine.CheckBfile((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckBfile(new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckObsFileExt(string path)
         {
-            return GppEngine.CheckObsFileExt((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckObsFileExt(new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckQuarkfile(string path)
         {
-            return GppEngine.CheckQuarkfile((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckQuarkfile(new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckSirffile(string path)
         {
-            return GppEngine.CheckSirffile((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckSirffile(new StringToAnsiPtr(path));
         }
 
         public static unsafe int MCheckPromarkfile(string path)
         {
-            return GppEngine.CheckPromarkfile((sbyte*)new StringToAnsiPtr(path));
+            return GppEngine.CheckPromarkfile(new StringToAnsiPtr(path));
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace GppProxy
 
             // A native return of 0 is recorded as completion code 1, and any other value as 0.
             // This is the inverse of Start, where 0 from InitBfiles means success.
-            if (GppEngine.DGPSPreProcThreadProc((void*)preProc.GetWrappedObject()) == 0)
+            if (GppEngine.DGPSPreProcThreadProc(preProc.GetWrappedObject()) == 0)
             {
                 result = 1;
             }
@@ -289,8 +289,7 @@ namespace GppProxy
             {
                 result = 0;
             }
-            int code = result;
-            preProc.SetCompletCode(code);
+            preProc.SetCompletCode(result);
         }
 
         /// <summary>
@@ -302,7 +301,7 @@ namespace GppProxy
             int result;
             MDGPSProcess process = (MDGPSProcess)param;
 
-            if (GppEngine.DGPSProcessThreadProc((void*)process.GetWrappedObject()) == 0)
+            if (GppEngine.DGPSProcessThreadProc(process.GetWrappedObject()) == 0)
             {
                 result = 1;
             }
@@ -310,8 +309,7 @@ namespace GppProxy
             {
                 result = 0;
             }
-            int code = result;
-            process.SetCompletCode(code);
+            process.SetCompletCode(result);
         }
 
         /// <summary>
@@ -320,7 +318,7 @@ namespace GppProxy
         public static unsafe void MFormatConverterThreadProc(object param)
         {
             MGeneralFormatConverter converter = (MGeneralFormatConverter)param;
-            converter.SetCompletCode(GppEngine.FormatConverterThreadProc((void*)converter.GetWrappedObject()) == 0 ? 1 : 0);
+            converter.SetCompletCode(GppEngine.FormatConverterThreadProc(converter.GetWrappedObject()) == 0 ? 1 : 0);
         }
 
         /// <summary>

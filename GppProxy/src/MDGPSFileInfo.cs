@@ -23,7 +23,7 @@ namespace GppProxy
             {
                 // Freed with delete rather than GppDeleteObject, so the native object must have
                 // been allocated with new.
-                GppEngine.delete((void*)info);
+                GppEngine.delete(info);
                 fileInfo = null;
             }
         }
@@ -33,7 +33,7 @@ namespace GppProxy
             DGPSFileInfo* info = fileInfo;
             if (info != null)
             {
-                GppEngine.delete((void*)info);
+                GppEngine.delete(info);
                 fileInfo = null;
             }
         }
@@ -243,7 +243,7 @@ namespace GppProxy
                 DGPSFileInfo* info = fileInfo;
                 if (info != null)
                 {
-                    GppEngine.delete((void*)info);
+                    GppEngine.delete(info);
                     fileInfo = null;
                 }
             }

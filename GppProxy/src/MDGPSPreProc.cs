@@ -29,7 +29,7 @@ namespace GppProxy
 
         public unsafe MDGPSPreProc()
         {
-            preProc = (DGPSPreProc*)GppEngine.GppCreateObject(9);
+            preProc = (DGPSPreProc*)GppEngine.GppCreateObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_PRE_PROC);
             completCode = -1;
         }
 
@@ -38,7 +38,7 @@ namespace GppProxy
             DGPSPreProc* proc = preProc;
             if (proc != null)
             {
-                GppEngine.GppDeleteObject(9, (void*)proc);
+                GppEngine.GppDeleteObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_PRE_PROC, proc);
                 preProc = null;
             }
         }
@@ -48,7 +48,7 @@ namespace GppProxy
             DGPSPreProc* proc = preProc;
             if (proc != null)
             {
-                GppEngine.GppDeleteObject(9, (void*)proc);
+                GppEngine.GppDeleteObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_PRE_PROC, proc);
                 preProc = null;
             }
         }
@@ -70,7 +70,7 @@ namespace GppProxy
         public bool Start()
         {
             // Start runs synchronously and reports success only when InitBfiles returns 0.
-            return (0 == InitBfiles()) ? true : false;
+            return 0 == InitBfiles();
         }
 
         public void StartAsync()
@@ -93,7 +93,7 @@ namespace GppProxy
                 DGPSPreProc* proc = preProc;
                 if (proc != null)
                 {
-                    GppEngine.GppDeleteObject(9, (void*)proc);
+                    GppEngine.GppDeleteObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_PRE_PROC, proc);
                     preProc = null;
                 }
             }

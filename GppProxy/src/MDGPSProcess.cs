@@ -24,7 +24,7 @@ namespace GppProxy
 
         public unsafe MDGPSProcess()
         {
-            process = (DGPSProcess*)GppEngine.GppCreateObject(7);
+            process = (DGPSProcess*)GppEngine.GppCreateObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_DIF_PROC);
             completCode = -1;
         }
 
@@ -54,7 +54,7 @@ namespace GppProxy
             DGPSProcess* proc = process;
             if (proc != null)
             {
-                GppEngine.GppDeleteObject(7, (void*)proc);
+                GppEngine.GppDeleteObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_DIF_PROC, proc);
                 process = null;
             }
         }

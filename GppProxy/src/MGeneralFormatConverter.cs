@@ -26,7 +26,7 @@ namespace GppProxy
 
         public unsafe MGeneralFormatConverter()
         {
-            converter = (GeneralFormatConverter*)GppEngine.GppCreateObject(10);
+            converter = (GeneralFormatConverter*)GppEngine.GppCreateObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_FORMAT_CONVERTOR);
             completCode = -1;
         }
 
@@ -105,7 +105,7 @@ namespace GppProxy
             GeneralFormatConverter* conv = converter;
             if (conv != null)
             {
-                GppEngine.GppDeleteObject(10, (void*)conv);
+                GppEngine.GppDeleteObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_FORMAT_CONVERTOR, conv);
                 converter = null;
             }
         }
@@ -115,7 +115,7 @@ namespace GppProxy
             GeneralFormatConverter* conv = converter;
             if (conv != null)
             {
-                GppEngine.GppDeleteObject(10, (void*)conv);
+                GppEngine.GppDeleteObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_FORMAT_CONVERTOR, conv);
                 converter = null;
             }
         }
@@ -138,7 +138,7 @@ namespace GppProxy
                 GeneralFormatConverter* conv = converter;
                 if (conv != null)
                 {
-                    GppEngine.GppDeleteObject(10, (void*)conv);
+                    GppEngine.GppDeleteObject((int)MGPP_OBJECT_TYPE.GPP_OBJECT_FORMAT_CONVERTOR, conv);
                     converter = null;
                 }
             }

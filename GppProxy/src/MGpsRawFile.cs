@@ -91,7 +91,7 @@ namespace GppProxy
             GpsRawFile* file = rawFile;
             if (file != null)
             {
-                GppEngine.GppDeleteObject(gppType, (void*)file);
+                GppEngine.GppDeleteObject(gppType, file);
                 rawFile = null;
             }
         }
@@ -101,7 +101,7 @@ namespace GppProxy
             GpsRawFile* file = rawFile;
             if (file != null)
             {
-                GppEngine.GppDeleteObject(gppType, (void*)file);
+                GppEngine.GppDeleteObject(gppType, file);
                 rawFile = null;
             }
         }
