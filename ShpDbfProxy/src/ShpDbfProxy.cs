@@ -75,7 +75,7 @@ namespace ShpDbfProxy
             {
                 if (!constructed)
                 {
-                    Module1.delete((void*)allocated);
+                    Module1.delete(allocated);
                 }
             }
             // The shape type goes into byte 64 of the native block, just after the bounds and
@@ -94,7 +94,7 @@ namespace ShpDbfProxy
             if (null != native)
             {
                 Module1.ako(native);
-                Module1.delete((void*)native);
+                Module1.delete(native);
                 polyline = null;
             }
         }
@@ -191,7 +191,7 @@ namespace ShpDbfProxy
             {
                 if (!constructed)
                 {
-                    Module1.delete((void*)allocated);
+                    Module1.delete(allocated);
                 }
             }
             // The shape type goes into byte 84, the last 4 bytes of the 88-byte block.
@@ -208,7 +208,7 @@ namespace ShpDbfProxy
             if (null != native)
             {
                 Module1.akk(native);
-                Module1.delete((void*)native);
+                Module1.delete(native);
                 polylineZ = null;
             }
         }
@@ -272,7 +272,7 @@ namespace ShpDbfProxy
             {
                 if (!constructed)
                 {
-                    Module1.delete((void*)allocated);
+                    Module1.delete(allocated);
                 }
             }
             // The shape type goes into byte 64 of the 96-byte block.
@@ -289,7 +289,7 @@ namespace ShpDbfProxy
             if (null != native)
             {
                 Module1.akg(native);
-                Module1.delete((void*)native);
+                Module1.delete(native);
                 polylineM = null;
             }
         }
@@ -387,7 +387,7 @@ namespace ShpDbfProxy
             {
                 if (!constructed)
                 {
-                    Module1.delete((void*)allocated);
+                    Module1.delete(allocated);
                 }
             }
             rectangle = created;
@@ -417,7 +417,7 @@ namespace ShpDbfProxy
             {
                 if (!constructed)
                 {
-                    Module1.delete((void*)allocated);
+                    Module1.delete(allocated);
                 }
             }
             rectangle = created;
@@ -444,7 +444,7 @@ namespace ShpDbfProxy
             {
                 if (!constructed)
                 {
-                    Module1.delete((void*)allocated);
+                    Module1.delete(allocated);
                 }
             }
             rectangle = created;
@@ -459,7 +459,7 @@ namespace ShpDbfProxy
             global::ERectangle* native = rectangle;
             if (null != native)
             {
-                Module1.delete((void*)native);
+                Module1.delete(native);
                 rectangle = null;
             }
         }
@@ -564,7 +564,7 @@ namespace ShpDbfProxy
             if (null != native)
             {
                 Module1.aiy(native);
-                Module1.delete((void*)native);
+                Module1.delete(native);
                 shpfile = null;
             }
         }
@@ -697,7 +697,7 @@ namespace ShpDbfProxy
                 // The native copy is freed as soon as this call returns, whatever the result, so
                 // the native side sees it only during the call.
                 bool result = Module1.aji(shpfile, recNum, nativeBuffer, recordLength);
-                Module1.ala((void*)nativeBuffer);
+                Module1.ala(nativeBuffer);
                 return result;
             }
             return false;
@@ -724,7 +724,7 @@ namespace ShpDbfProxy
                 // The native copy is freed right after this call, whether or not the insert
                 // succeeded.
                 bool result = Module1.ajh(shpfile, nativeBuffer, recordLength);
-                Module1.ala((void*)nativeBuffer);
+                Module1.ala(nativeBuffer);
                 return result;
             }
             return false;

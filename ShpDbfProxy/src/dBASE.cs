@@ -66,10 +66,10 @@ namespace ShpDbfProxy
 			{
 				// Nulling the pointer after delete turns a second Dispose into a no-op instead of
 				// a double free.
-				global::DBase.DateRec* ptr = date;
-				if (ptr != null)
+				global::DBase.DateRec* native = date;
+				if (native != null)
 				{
-					Module1.delete((void*)ptr);
+					Module1.delete(native);
 					date = null;
 				}
 			}
@@ -83,13 +83,13 @@ namespace ShpDbfProxy
 				get
 				{
 					char[] array = new char[4];
-					IntPtr source = new IntPtr((void*)date);
+					IntPtr source = new IntPtr(date);
 					Marshal.Copy(source, array, 0, 4);
 					return array;
 				}
 				set
 				{
-					IntPtr destination = new IntPtr((void*)date);
+					IntPtr destination = new IntPtr(date);
 					// Exactly four chars are copied from value, and any beyond that are ignored. A
 					// shorter array makes Marshal.Copy throw ArgumentOutOfRangeException, and a
 					// null one throws ArgumentNullException.
@@ -155,32 +155,32 @@ namespace ShpDbfProxy
 
 		public unsafe DBase()
 		{
-			// Memory is allocated raw and then constructed in place. If construction throws, flag
-			// stays false and the finally block frees the memory. A null allocation leaves @base
-			// null.
-			global::DBase* ptr = (global::DBase*)Module1.@new(116u);
-			bool flag = false;
-			global::DBase* ptr2;
+			// Memory is allocated raw and then constructed in place. If construction throws,
+			// constructed stays false and the finally block frees the memory. A null allocation
+			// leaves @base null.
+			global::DBase* allocated = (global::DBase*)Module1.@new(116u);
+			bool constructed = false;
+			global::DBase* created;
 			try
 			{
-				if (ptr != null)
+				if (allocated != null)
 				{
-					ptr2 = Module1.DBase_Construct(ptr);
+					created = Module1.DBase_Construct(allocated);
 				}
 				else
 				{
-					ptr2 = null;
+					created = null;
 				}
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
-					Module1.delete((void*)ptr);
+					Module1.delete(allocated);
 				}
 			}
-			@base = ptr2;
+			@base = created;
 		}
 
 		private void Destroy()
@@ -192,12 +192,11 @@ namespace ShpDbfProxy
 		{
 			// The native destructor runs before the memory is freed. Nulling the pointer
 			// afterwards makes repeated Dispose calls do nothing.
-			global::DBase* ptr = @base;
-			if (ptr != null)
+			global::DBase* native = @base;
+			if (native != null)
 			{
-				global::DBase* ptr2 = ptr;
-				Module1.DBase_Destruct(ptr2);
-				Module1.delete((void*)ptr2);
+				Module1.DBase_Destruct(native);
+				Module1.delete(native);
 				@base = null;
 			}
 		}
