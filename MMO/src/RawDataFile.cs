@@ -182,7 +182,7 @@ namespace MMO
                 // E holds, starting at 0.0.
                 if (MainForm.coordSystem != null)
                 {
-                    (MainForm.coordSystem as MCoordSystem).WgsToLocal(position.x, position.y, position.z, ref E, ref N, ref H);
+                    MainForm.coordSystem.WgsToLocal(position.x, position.y, position.z, ref E, ref N, ref H);
                     return E;
                 }
                 return 0.0;
@@ -195,10 +195,10 @@ namespace MMO
                 if (MainForm.coordSystem != null)
                 {
                     double oldE = 0.0, oldN = 0.0, oldH = 0.0;
-                    if ((MainForm.coordSystem as MCoordSystem).WgsToLocal(position.x, position.y, position.z, ref oldE, ref oldN, ref oldH))
+                    if (MainForm.coordSystem.WgsToLocal(position.x, position.y, position.z, ref oldE, ref oldN, ref oldH))
                     {
                         double wgsX = 0.0, wgsY = 0.0, wgsZ = 0.0;
-                        if ((MainForm.coordSystem as MCoordSystem).LocalToWgs(value, oldN, oldH, ref wgsX, ref wgsY, ref wgsZ))
+                        if (MainForm.coordSystem.LocalToWgs(value, oldN, oldH, ref wgsX, ref wgsY, ref wgsZ))
                         {
                             this.position.x = wgsX;
                             this.position.y = wgsY;
@@ -222,7 +222,7 @@ namespace MMO
                 double E = 0.0, N = 0.0, H = 0.0;
                 if (MainForm.coordSystem != null)
                 {
-                    (MainForm.coordSystem as MCoordSystem).WgsToLocal(position.x, position.y, position.z, ref E, ref N, ref H);
+                    MainForm.coordSystem.WgsToLocal(position.x, position.y, position.z, ref E, ref N, ref H);
                     return N;
                 }
                 return 0.0;
@@ -232,12 +232,12 @@ namespace MMO
                 if (MainForm.coordSystem != null)
                 {
                     double oldE = 0.0, oldN = 0.0, oldH = 0.0;
-                    if ((MainForm.coordSystem as MCoordSystem).WgsToLocal(position.x, position.y, position.z, ref oldE, ref oldN, ref oldH))
+                    if (MainForm.coordSystem.WgsToLocal(position.x, position.y, position.z, ref oldE, ref oldN, ref oldH))
                     {
                         double wgsX = 0.0, wgsY = 0.0, wgsZ = 0.0;
                         // Same round trip as the easting setter, with easting and height kept and
                         // only the northing replaced.
-                        if ((MainForm.coordSystem as MCoordSystem).LocalToWgs(oldE, value, oldH, ref wgsX, ref wgsY, ref wgsZ))
+                        if (MainForm.coordSystem.LocalToWgs(oldE, value, oldH, ref wgsX, ref wgsY, ref wgsZ))
                         {
                             this.position.x = wgsX;
                             this.position.y = wgsY;
@@ -259,7 +259,7 @@ namespace MMO
                 double E = 0.0, N = 0.0, H = 0.0;
                 if (MainForm.coordSystem != null)
                 {
-                    (MainForm.coordSystem as MCoordSystem).WgsToLocal(position.x, position.y, position.z, ref E, ref N, ref H);
+                    MainForm.coordSystem.WgsToLocal(position.x, position.y, position.z, ref E, ref N, ref H);
                     return H;
                 }
                 return 0.0;
@@ -269,12 +269,12 @@ namespace MMO
                 if (MainForm.coordSystem != null)
                 {
                     double oldE = 0.0, oldN = 0.0, oldH = 0.0;
-                    if ((MainForm.coordSystem as MCoordSystem).WgsToLocal(position.x, position.y, position.z, ref oldE, ref oldN, ref oldH))
+                    if (MainForm.coordSystem.WgsToLocal(position.x, position.y, position.z, ref oldE, ref oldN, ref oldH))
                     {
                         double wgsX = 0.0, wgsY = 0.0, wgsZ = 0.0;
                         // Same round trip as the easting setter, with easting and northing kept
                         // and only the height replaced.
-                        if ((MainForm.coordSystem as MCoordSystem).LocalToWgs(oldE, oldN, value, ref wgsX, ref wgsY, ref wgsZ))
+                        if (MainForm.coordSystem.LocalToWgs(oldE, oldN, value, ref wgsX, ref wgsY, ref wgsZ))
                         {
                             this.position.x = wgsX;
                             this.position.y = wgsY;
@@ -360,7 +360,7 @@ namespace MMO
             StreamReader sr = null;
             string s;
             string[] fields;
-            CultureInfo bwCultInfo = Thread.CurrentThread.CurrentCulture;
+            CultureInfo savedCulture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 sr = new StreamReader(crwFileName);
@@ -378,12 +378,12 @@ namespace MMO
                 xLocal = double.Parse(fields[2]);
                 yLocal = double.Parse(fields[3]);
                 zLocal = double.Parse(fields[4]);
-                Thread.CurrentThread.CurrentCulture = bwCultInfo;
+                Thread.CurrentThread.CurrentCulture = savedCulture;
                 sr.Close();
             }
             catch
             {
-                Thread.CurrentThread.CurrentCulture = bwCultInfo;
+                Thread.CurrentThread.CurrentCulture = savedCulture;
                 if (sr != null)
                     sr.Close();
                 // A short line, a field that is not a number or an unreadable file all end here,
@@ -467,8 +467,8 @@ namespace MMO
             MGpsTime end = qFile.EndTime;
             // Start and end are stored as DateTime from GPS week and second of week. The week is
             // cast to ushort.
-            this.startTime = (DateTime)new GpsTime((ushort)beg.Week, (double)beg.SecOfWeek);
-            this.endTime = (DateTime)new GpsTime((ushort)end.Week, (double)end.SecOfWeek);
+            this.startTime = new GpsTime((ushort)beg.Week, beg.SecOfWeek);
+            this.endTime = new GpsTime((ushort)end.Week, end.SecOfWeek);
             // Builds a space-separated signal list such as "L1 L2 GPS GLONASS" from the resource
             // strings, so it follows the UI language.
             this.Measurements = Properties.Resources.L1;
@@ -949,7 +949,7 @@ namespace MMO
             bool isLatLon = false;
             if (MainForm.coordSystem != null)
             {
-                isLatLon = (MainForm.coordSystem as MCoordSystem).IsLatLon();
+                isLatLon = MainForm.coordSystem.IsLatLon();
             }
 
             foreach (PropertyDescriptor pd in pdc)
