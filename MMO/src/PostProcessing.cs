@@ -445,22 +445,22 @@ namespace MMO
             // receiver 1 (base)
             GPP.SetRawFilePath(MDGpsRcvr.GPP_RCVR0, Path.Combine(options.RawDataFolder,
                 Path.GetFileName(baseFile.PostProcessingFileName)));
-            // Base start time is taken from StartTime even though the variable is named end.
-            GpsTime endBaseTime = new GpsTime(baseFile.StartTime);
+            // Base start time is taken from StartTime.
+            GpsTime baseStartTime = new GpsTime(baseFile.StartTime);
             MDGPSObsInfo obsInfo;
             obsInfo.SiteId = 0;
             obsInfo.IsMoving = false;
-            obsInfo.Week = endBaseTime.Week;
-            obsInfo.SecOfWeek = endBaseTime.Time;
+            obsInfo.Week = baseStartTime.Week;
+            obsInfo.SecOfWeek = baseStartTime.Time;
             obsInfo.AntHeight = 0;
             GPP.SetObsInfo(MDGpsRcvr.GPP_RCVR0, ref obsInfo);
             // A second observation block for receiver 0 is set from the base EndTime and marked as
             // moving site 1.
-            GpsTime startBaseTime = new GpsTime(baseFile.EndTime);
+            GpsTime baseEndTime = new GpsTime(baseFile.EndTime);
             obsInfo.SiteId = 1;
             obsInfo.IsMoving = true;
-            obsInfo.Week = startBaseTime.Week;
-            obsInfo.SecOfWeek = startBaseTime.Time;
+            obsInfo.Week = baseEndTime.Week;
+            obsInfo.SecOfWeek = baseEndTime.Time;
             obsInfo.AntHeight = 0;
             GPP.SetObsInfo(MDGpsRcvr.GPP_RCVR0, ref obsInfo);
             // The base file coordinates set both the base site and known site 0, fixing the
@@ -471,17 +471,17 @@ namespace MMO
             // receiver 2 (rover)
             GPP.SetRawFilePath(MDGpsRcvr.GPP_RCVR1,
                 Path.Combine(options.RawDataFolder, Path.GetFileName(roverFile.PostProcessingFileName)));
-            GpsTime endRoverTime = new GpsTime(roverFile.StartTime);
+            GpsTime roverStartTime = new GpsTime(roverFile.StartTime);
             obsInfo.SiteId = 1;
             obsInfo.IsMoving = true;
-            obsInfo.Week = endRoverTime.Week;
-            obsInfo.SecOfWeek = endRoverTime.Time;
+            obsInfo.Week = roverStartTime.Week;
+            obsInfo.SecOfWeek = roverStartTime.Time;
             obsInfo.AntHeight = 0;
             GPP.SetObsInfo(MDGpsRcvr.GPP_RCVR1, ref obsInfo);
-            GpsTime startTime1 = new GpsTime(startTime);
-            GpsTime stopTime1 = new GpsTime(stopTime);
-            GPP.SetStartTime(startTime1.Week, startTime1.Time);
-            GPP.SetStopTime(stopTime1.Week, stopTime1.Time);
+            GpsTime gpsStartTime = new GpsTime(startTime);
+            GpsTime gpsStopTime = new GpsTime(stopTime);
+            GPP.SetStartTime(gpsStartTime.Week, gpsStartTime.Time);
+            GPP.SetStopTime(gpsStopTime.Week, gpsStopTime.Time);
 
             // Polls until the completion code is non-negative; each pass reports progress, so the
             // loop spins without waiting between checks.
