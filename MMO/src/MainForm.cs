@@ -1552,11 +1552,11 @@ namespace MMO
                     {
                         rover.SetRawDataManager(progressForm);
                         VectorCollection vectors;
-                        EventCollection events2;
-                        if (PostProcessing.ProcessBaseline(reference, rover, options, out vectors, out events2))
+                        EventCollection baselineEvents;
+                        if (PostProcessing.ProcessBaseline(reference, rover, options, out vectors, out baselineEvents))
                         {
                             solutions.AddRange(vectors);
-                            events.AddRange(events2);
+                            events.AddRange(baselineEvents);
                         }
                     }
                 }
@@ -1747,18 +1747,17 @@ namespace MMO
             {
                 if (newLayer != null)
                 {
-                    ShapeLayer vectorLayer = newLayer;
                     foreach (VectorLayer.MapLayerAttributeDefinition def in layer.LayerAttributes)
                     {
-                        vectorLayer.LayerAttributes.Add(new VectorLayer.MapLayerAttributeDefinition(def));
+                        newLayer.LayerAttributes.Add(new VectorLayer.MapLayerAttributeDefinition(def));
                     }
-                    vectorLayer.LayerAttributes.Save();
-                    vectorLayer.LayerSymbol = layer.LayerSymbol;
-                    vectorLayer.LayerColor = layer.LayerColor;
-                    vectorLayer.LayerStyle = layer.LayerStyle;
-                    vectorLayer.LayerFill = layer.LayerFill;
-                    vectorLayer.LayerScale = layer.LayerScale;
-                    return vectorLayer;
+                    newLayer.LayerAttributes.Save();
+                    newLayer.LayerSymbol = layer.LayerSymbol;
+                    newLayer.LayerColor = layer.LayerColor;
+                    newLayer.LayerStyle = layer.LayerStyle;
+                    newLayer.LayerFill = layer.LayerFill;
+                    newLayer.LayerScale = layer.LayerScale;
+                    return newLayer;
                 }
             }
             // else silently ignore it
@@ -2096,8 +2095,8 @@ namespace MMO
                         // Half the vector span is rounded up to whole seconds and converted to
                         // ticks (10,000,000 per second); a span of 3 s gives a window of 2 s on
                         // each side of the solution time.
-                        TimeSpan span = new TimeSpan((long)(Math.Ceiling(solution.Span * 0.5) * 10000000));
-                        TimeSpan averaging = new TimeSpan((long)(evt.Averaging * 10000000));
+                        TimeSpan span = new TimeSpan((long)(Math.Ceiling(solution.Span * 0.5) * TimeSpan.TicksPerSecond));
+                        TimeSpan averaging = new TimeSpan((long)(evt.Averaging * TimeSpan.TicksPerSecond));
 
                         // solution may differ from previously checked one 
                         if ((solution.RoverFile == evt.RoverFile) && (evtTime >= solution.Time - span) && (evtTime <= solution.Time + span + averaging))
@@ -2246,14 +2245,8 @@ namespace MMO
                             // better display
                             if (vector.HasOffset)
                             {
-                                double xt = x2;
-                                double yt = y2;
-                                double zt = z2;
-                                MapLayer.ApplyOffset(ref xt, ref yt, ref zt, vector.RealTimeHorizontalOffset, vector.RealTimeOffsetBearing, vector.RealTimeVerticalOffset);
-                                resultLine.AddPoint(xt, yt, zt);
-                                x2 = xt;
-                                y2 = yt;
-                                z2 = zt;
+                                MapLayer.ApplyOffset(ref x2, ref y2, ref z2, vector.RealTimeHorizontalOffset, vector.RealTimeOffsetBearing, vector.RealTimeVerticalOffset);
+                                resultLine.AddPoint(x2, y2, z2);
                             }
 
                             AttributeCollection attributes = new AttributeCollection();
