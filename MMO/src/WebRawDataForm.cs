@@ -288,10 +288,10 @@ namespace MMO
             // ranks.
             manager.SubmittedObservations.Sort();
 
-            int I = 0;
+            int rank = 0;
             foreach (WebRawDataObservation observation in manager.SubmittedObservations)
             {
-                ListViewItem item = new ListViewItem(new string[] { observation.Name, "" + ++I, observation.Site, observation.StartTime.ToLocalTime().ToString(), observation.TimeSpan.ToString() }, (int)RawDataImageIndex.Rover);
+                ListViewItem item = new ListViewItem(new string[] { observation.Name, "" + ++rank, observation.Site, observation.StartTime.ToLocalTime().ToString(), observation.TimeSpan.ToString() }, (int)RawDataImageIndex.Rover);
                 item.Tag = observation;
                 item.Checked = observation.Selected;
                 foreach (ListViewGroup group in selectFilesListView.Groups)
@@ -364,8 +364,8 @@ namespace MMO
         {
             // Subitem indexes 3 and 4 are the distance and match columns, in the order the station
             // columns are added. status.Index must match the order in which items were added.
-            this.stationsListView.Items[status.Index].SubItems[3].Text = this.FormatStationDistance(status);
-            this.stationsListView.Items[status.Index].SubItems[4].Text = this.FormatStationMatchedObservations(status);
+            this.stationsListView.Items[status.Index].SubItems[(int)StationItemEnum.Distance].Text = this.FormatStationDistance(status);
+            this.stationsListView.Items[status.Index].SubItems[(int)StationItemEnum.Match].Text = this.FormatStationMatchedObservations(status);
         }
 
         private string FormatStationDistance(WebRawDataFindStationStatus status)
@@ -472,7 +472,7 @@ namespace MMO
             // station whose rounded display equals the chosen value. Example: 10 km is stored as
             // 10500 m. The same formula appears in the distance ValueChanged handler, and the two
             // must stay in step.
-            manager.SearchDistance = (double)(0.5 + (double)searchUpToDistanceNumericUpDown.Value) * longDistanceToMeters;
+            manager.SearchDistance = (0.5 + (double)searchUpToDistanceNumericUpDown.Value) * longDistanceToMeters;
             manager.SearchFilter = searchUpToCountCheckBox.Checked ? WebRawDataManager.SearchFilterEnum.CountFilter : WebRawDataManager.SearchFilterEnum.DistanceFilter;
         }
 
@@ -483,7 +483,7 @@ namespace MMO
 
         private void searchUpToDistanceNumericUpDown_ValueChanged(object sender, EventArgs e)
         {
-            manager.SearchDistance = (double)(0.5 + (double)searchUpToDistanceNumericUpDown.Value) * longDistanceToMeters;
+            manager.SearchDistance = (0.5 + (double)searchUpToDistanceNumericUpDown.Value) * longDistanceToMeters;
         }
 
         private void searchUpToCountCheckBox_CheckedChanged(object sender, EventArgs e)
