@@ -557,10 +557,10 @@ namespace MMO
             {
                 double coeff = MainForm.coordSystem.GetDefaultUnitsPerUnit();
 
-                bool local = ((TransfoProxy.MCoordSystem)MainForm.coordSystem).IsLatLon();
+                bool isLatLon = MainForm.coordSystem.IsLatLon();
                 foreach (MapPoint point in this.measurementPoints)
                 {
-                    areameter.Step(point.y * coeff, point.x * coeff, local);
+                    areameter.Step(point.y * coeff, point.x * coeff, isLatLon);
                 }
             }
 
@@ -846,7 +846,7 @@ namespace MMO
 
                         int penSize = 2;
                         Color penColor = Color.FromArgb(255, 128, 0);
-                        using (Pen pen = new Pen(penColor, (float)penSize))
+                        using (Pen pen = new Pen(penColor, penSize))
                             graph.DrawRectangle(pen, p.X - 7, p.Y - 7, 15, 15);
                     }
                 }
@@ -869,9 +869,9 @@ namespace MMO
             // round number, the truncated value is odd and not a multiple of 5. In that case 0.5
             // is added, and the later (int) cast gives the round number.
             double realDst = 1 / scales[scaleIndex];
-            int intPart = (int)realDst % 2;
-            int intP = (int)realDst % 5;
-            if ((intPart != 0) && (intP != 0) && (realDst != (int)1))
+            int remainder2 = (int)realDst % 2;
+            int remainder5 = (int)realDst % 5;
+            if ((remainder2 != 0) && (remainder5 != 0) && (realDst != 1))
             {
                 realDst += 0.5;
             }

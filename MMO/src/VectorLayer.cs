@@ -218,8 +218,7 @@ namespace MMO
             {
                 // Only layers whose name matches one of the three vector resource names get an
                 // arrow at the line end; every other layer is drawn with the pen unchanged.
-                AdjustableArrowCap cap = new AdjustableArrowCap(3, 3);
-                pen.CustomEndCap = cap;
+                pen.CustomEndCap = new AdjustableArrowCap(3, 3);
                 base.DrawLinesAsImage(graph, pen, screenRect);
             }
             else
