@@ -358,20 +358,18 @@ namespace MMO
 
         string GSCOGetFilterDatumGridName(string szWKT)
         {
-            string strWKT = szWKT;
-
             string szFilterDatumGridName = "";
             int iStartName, iFinName;
 
             // Returns the text between the first pair of quotes, trimmed of spaces and commas.
             // With no quotes, IndexOf gives -1 and then +1 gives 0, so the search starts at the
             // beginning of the string.
-            iStartName = strWKT.IndexOf('"') + 1;
-            iFinName = strWKT.IndexOf('"', iStartName);
+            iStartName = szWKT.IndexOf('"') + 1;
+            iFinName = szWKT.IndexOf('"', iStartName);
 
             if (iFinName >= 0 && iStartName >= 0 && iFinName > iStartName)
             {
-                szFilterDatumGridName = strWKT.Substring(iStartName, iFinName - iStartName);
+                szFilterDatumGridName = szWKT.Substring(iStartName, iFinName - iStartName);
             }
             char[] charsToTrim = { ' ', ',' };
 
@@ -380,21 +378,20 @@ namespace MMO
 
         string GSCOGetDatumGridName(string szWKT)
         {
-            string strWKT = szWKT;
             string szDatumGridName = "";
 
             int iStartName, iFinName;
 
             // Skip predefined filter name if any...
-            iStartName = strWKT.IndexOf('/') + 1;
+            iStartName = szWKT.IndexOf('/') + 1;
 
             if (iStartName < 0)
-                iStartName = strWKT.IndexOf('"') + 1;
+                iStartName = szWKT.IndexOf('"') + 1;
 
-            iFinName = strWKT.IndexOf('"', iStartName);
+            iFinName = szWKT.IndexOf('"', iStartName);
             if (iFinName >= 0 && iStartName > 0 && iFinName > iStartName)
             {
-                szDatumGridName = strWKT.Substring(iStartName, iFinName - iStartName);
+                szDatumGridName = szWKT.Substring(iStartName, iFinName - iStartName);
             }
             return szDatumGridName;
         }
@@ -402,74 +399,70 @@ namespace MMO
         //==========================================================
         string GSCOGetFilterName(string szSystem)
         {
-            string szTemp = szSystem;
             string szFilterName = "";
 
-            int iFinFilter = szTemp.IndexOf('/');
+            int iFinFilter = szSystem.IndexOf('/');
 
             if (iFinFilter >= 0)
-                szFilterName = szTemp.Substring(0, iFinFilter);
+                szFilterName = szSystem.Substring(0, iFinFilter);
 
             return szFilterName;
         }
 
         string GSCOGetDatumName(string szSystem)
         {
-            string szTemp = szSystem;
             string szDatumName = "";
             int iStartName, iFinName;
 
             // Skip filter name
-            iStartName = szTemp.IndexOf('/') + 1;
+            iStartName = szSystem.IndexOf('/') + 1;
             // Get datum name
-            iFinName = szTemp.IndexOf('/', iStartName);
+            iFinName = szSystem.IndexOf('/', iStartName);
             // "A/B" gives "B" and "A/B/C" gives "B". A string with no '/' gives "".
             if (iFinName < 0 && iStartName > 0)
-                szDatumName = szTemp.Substring(iStartName);
+                szDatumName = szSystem.Substring(iStartName);
             else
                 if ((iStartName > 0) && (iFinName > iStartName))
-                    szDatumName = szTemp.Substring(iStartName, iFinName - iStartName);
+                    szDatumName = szSystem.Substring(iStartName, iFinName - iStartName);
 
             return szDatumName;
         }
 
         string GSCOGetFilterDatumName(string szSystem)
         {
-            string szTemp = szSystem;
             string szFilterDatumName = "";
             int iStartName;
 
             // "A/B/C" gives "A/B", and "A/B" is returned whole. A string with no '/' gives "".
-            int iFinFilter = szTemp.IndexOf('/');
+            int iFinFilter = szSystem.IndexOf('/');
 
             if (iFinFilter >= 0)
             {
                 // Skip filter name
-                iStartName = szTemp.IndexOf('/', iFinFilter + 1);
+                iStartName = szSystem.IndexOf('/', iFinFilter + 1);
                 if (iStartName < 0)
-                    szFilterDatumName = szTemp;
+                    szFilterDatumName = szSystem;
                 else
-                    szFilterDatumName = szTemp.Substring(0, iStartName);
+                    szFilterDatumName = szSystem.Substring(0, iStartName);
             }
             return szFilterDatumName;
         }
 
         string GSCOGetGridName(string szSystem)
         {
-            string szTemp = szSystem;
             string szGridName = "";
             int iStartName;
 
-            int iFinFilter = szTemp.IndexOf('/');
+            int iFinFilter = szSystem.IndexOf('/');
 
             if (iFinFilter >= 0)
             {
                 // Skip filter name
-                iStartName = szTemp.IndexOf('/', iFinFilter + 1);
+                iStartName = szSystem.IndexOf('/', iFinFilter + 1);
                 // "A/B/C" gives "C". A two-part "A/B" is taken as an unprojected system, and a
                 // string with no '/' gives "".
                 if (iStartName >= 0)
-                    szGridName = szTemp.Substring(iStartName + 1);
+                    szGridName = szSystem.Substring(iStartName + 1);
                 else
                     szGridName = NO_PROJECTION;
             }
@@ -535,16 +528,13 @@ namespace MMO
             string szDatumName = (m_DatumsList.Items[m_index_Datum]).ToString();
             string szOldGridName = "";
 
-            string szGridName;
-
             // UTM, UPS and USER filters get no automatic Latitude/Longitude item. Every other
             // filter lists it first, and setting szOldGridName keeps the scan from adding a second
             // copy.
             if (szFilterName != "UTM" && szFilterName != "UPS" && szFilterName != USER)
             {
                 szOldGridName = NO_PROJECTION;
-                szGridName = MMO.Properties.Resources.LatitudeLongitude;    
-                m_GridsList.Items.Add(szGridName);
+                m_GridsList.Items.Add(MMO.Properties.Resources.LatitudeLongitude);
             }
 
             string szFilterDatumName = (szFilterName + "/" + szDatumName);
@@ -566,8 +556,7 @@ namespace MMO
                     {
                         if (szCurGridName == NO_PROJECTION)
                         {
-                            string szGridNameTemp =  MMO.Properties.Resources.LatitudeLongitude;
-                            m_GridsList.Items.Add(szGridNameTemp);
+                            m_GridsList.Items.Add(MMO.Properties.Resources.LatitudeLongitude);
                         }
                         else
                         {
@@ -867,11 +856,11 @@ namespace MMO
 
         private bool CoordinateSystemProperties(bool fnew_system)
         {
-            bool iReturn = false;
+            bool result = false;
             m_pCSDataDlg = new CoordinateSystemParamForm();
 
             if (m_pCSDataDlg == null)
-                return iReturn;
+                return result;
 
             m_pCSDataDlg.coordSystem = coordSystem;
             m_pCSDataDlg.newSystem = fnew_system;
@@ -885,8 +874,8 @@ namespace MMO
                 UserCslCreationChange();
 
                 // After a new system is saved, the dialog selects its USER filter, datum and grid.
-                // This assumes UserCslCreationChange put the system under USER, and line 848
-                // throws if the new datum is not found.
+                // This assumes UserCslCreationChange put the system under USER, and reading the
+                // datum item below throws if the new datum is not found.
                 m_CountriesList.SelectedItem = USER;
                 m_index_Filter = m_CountriesList.SelectedIndex;
 
@@ -903,20 +892,19 @@ namespace MMO
                 }
                 else
                 {
-                    String sLatLong = MMO.Properties.Resources.LatitudeLongitude;
-                    m_GridsList.SelectedItem = sLatLong;
+                    m_GridsList.SelectedItem = MMO.Properties.Resources.LatitudeLongitude;
                     m_index_Grid = m_GridsList.SelectedIndex;
                 }
                  
-                iReturn = true;
+                result = true;
             }
             else if (DlgResult == DialogResult.Cancel)
             {
-                iReturn = false;
+                result = false;
             }
 
             m_pCSDataDlg.Dispose();
-            return iReturn;
+            return result;
         }
 
         /// <summary>

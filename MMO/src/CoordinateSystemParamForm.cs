@@ -866,11 +866,9 @@ namespace MMO
                         return;
                     }
 
-                    String projWKT = string.Format("PROJCS[\"\",{0},{1},{2},"
+                    projection = string.Format("PROJCS[\"\",{0},{1},{2},"
                         + "AXIS[\"East\",East],AXIS[\"North\",North]]",
                         datumWkt, proj, unit);
-
-                    projection = projWKT;
                 }
 
                 //Vert
@@ -882,11 +880,11 @@ namespace MMO
                 // The compound name has the form USER/<DATUM>/<system>, for example USER/MY
                 // DATUM/USER Zone. The datum part is upper-cased, and the grid part keeps the case
                 // the user typed.
-                String datumGridXmlName = "USER/" + newDatumName;
+                String filterDatumGridName = "USER/" + newDatumName;
                 if (projectionComboBox.SelectedIndex == 0)
                 {
                     isNewSystemLatLong = true;
-                    datumGridXmlName += "/" + Properties.Resources.LatitudeLongitude;
+                    filterDatumGridName += "/" + Properties.Resources.LatitudeLongitude;
                 }
                 else
                 {
@@ -895,10 +893,10 @@ namespace MMO
                     // close.
                     isNewSystemLatLong = false;
                     newGridName = systemNameTextBox.Text;
-                    datumGridXmlName += "/" + newGridName;
+                    filterDatumGridName += "/" + newGridName;
                 }
                 String compd = string.Format("COMPD_CS[\"{0}\",{1},{2}]",
-                    datumGridXmlName, projection, vert);
+                    filterDatumGridName, projection, vert);
 
                 // coordSystem is changed only when the whole definition parses. On failure the
                 // dialog stays open with the fields untouched, so the user can correct them.
