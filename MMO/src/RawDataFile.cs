@@ -8,7 +8,6 @@ using System.Globalization;
 
 using GNSS;
 using GppProxy;
-using TransfoProxy;
 
 namespace MMO
 {
