@@ -35,6 +35,10 @@ namespace MapData
         /// A click this close to a feature, in screen pixels, hits it.
         /// </summary>
         const double HIT_TOLERANCE = 5.0;
+        /// <summary>
+        /// A point symbol fits in this many pixels, as in the 16 by 16 layer picture.
+        /// </summary>
+        const float SYMBOL_SIZE = 16.0f;
 
         static int createdCount;
         readonly int creationIndex;
@@ -179,7 +183,8 @@ namespace MapData
 
         /// <summary>
         /// Points get their symbol, lines are drawn part by part, and areas are filled (unless
-        /// selected) and outlined ring by ring.
+        /// selected) and outlined ring by ring. Points whose symbol lies outside the drawn area are
+        /// skipped: far off, their pixel position would not fit the int that a symbol is drawn at.
         /// </summary>
         void DrawFeature(Graphics graph, Line line, GeometryType type, Pen pen, Brush brush, bool selected)
         {
@@ -188,10 +193,14 @@ namespace MapData
 
             if (type == GeometryType.POINT)
             {
+                RectangleF drawn = graph.VisibleClipBounds;
+                drawn.Inflate(SYMBOL_SIZE, SYMBOL_SIZE);
                 Point p = new Point();
                 for (int i = 0; i < line.GetPointCount(); i++)
                 {
                     line.GetPoint(i, ref x, ref y, ref z);
+                    if (!drawn.Contains(ToScreen(x, y)))
+                        continue;
                     LayerToScreen(new MapPoint(x, y), ref p);
                     if (selected)
                         DrawPointSymbolAsSelected(graph, p);

@@ -230,6 +230,18 @@ namespace Tests.MMO
 		}
 
 		[Fact]
+		public void PointsFarFromTheCentreOfAViewAtTheFinestScaleArePaintedWithoutError()
+		{
+			// Zoom to fit over an empty layer leaves the finest scale at E 0, N 0.
+			OpenMap(Csl(32), MakeLayer("Plots", GeometryType.GEOMETRY_POINT, Csl(32)));
+			MainForm.map.AddLayer(MakeLayer("Wells", GeometryType.GEOMETRY_POINT, Csl(32), 500150, 4983000, 0));
+			MapView mapView = Dialogs.Field<MapView>(mainForm, "mapView");
+			using (Bitmap bitmap = new Bitmap(200, 100))
+			using (Graphics graph = Graphics.FromImage(bitmap))
+				Dialogs.Call(mapView, "MapView_Paint", mapView, new PaintEventArgs(graph, new Rectangle(0, 0, 200, 100)));
+		}
+
+		[Fact]
 		public void DeleteKeyRemovesTheSelectedLayerAndSelectsTheNextOne()
 		{
 			string trees = MakeLayer("Trees", GeometryType.GEOMETRY_POINT, Csl(32), 500000, 5000000, 0);
